@@ -1,0 +1,15 @@
+using BelbeVo.Class;
+using BelbeVo.Layout;
+
+namespace BelbeVo.Class
+{
+	/// <summary>
+	/// Centre id and label pair.
+	/// </summary>
+	public class CorresCentre
+	{
+		public string idCentre { get; set; }
+		public string centreLibelle { get; set; }
+
+	}
+}

@@ -1,0 +1,1087 @@
+using CarouselView.FormsPlugin.Abstractions;
+using FFImageLoading;
+using BelbeVo;
+using BelbeVo.Class;
+using HtmlAgilityPack;
+using Plugin.FirebasePushNotification;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Maps;
+using Xamarin.Forms.Xaml;
+
+namespace BelbeVo
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class plannings : ContentPage
+    {
+        public List<Centre> ListeCentres;
+        public List<TypeCours> ListeTypeCours;
+        public List<Cours> ListeCours;
+        public List<Crenaux> ListeCreneaux;
+        public List<Planning2> ListePlanning;
+        public MainPage MainPage;
+        public DateTime dateActive;
+        public Config conf;
+
+        public Boolean ClubFav = false;
+        /// <summary>
+        /// Alternating-row state lives on the page, not on each row. Cells toggle it as they
+        /// appear, so stripe order follows appearance order, and recycled or re-shown cells can
+        /// shift the stripes.
+        /// </summary>
+        private bool isRowEven;
+        public plannings()
+        {
+            InitializeComponent();
+            // Any failure during setup is swallowed, so the page can open with empty pickers and
+            // no data shown.
+            try
+            {
+                NavigationPage.SetHasNavigationBar(this, false);
+                var tapGestureRecognizer = new TapGestureRecognizer();
+                tapGestureRecognizer.Tapped += TapGestureRecognizer_Tapped;
+                BTMenu.GestureRecognizers.Add(tapGestureRecognizer);
+                this.LoadConfig();
+                this.DownloadData();
+                this.displayDays(0);
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        public async void DownloadData(bool forcedownload = false)
+        {
+            try
+            {
+
+
+                this.ShowBusy();
+
+                // Plannings are requested for a window from 7 days back to 30 days ahead of now.
+                // Day taps outside that window find no rows.
+                DateTime from = DateTime.Now.AddDays(-7);
+                DateTime to = DateTime.Now.AddDays(30);
+
+                // OfflineMode is only ever set to true here and never reset on this page. Once the
+                // network is seen as absent, the flag stays on even if the connection returns.
+                if (!AppInformations.OfflineMode)
+                    AppInformations.OfflineMode = Connectivity.NetworkAccess == NetworkAccess.None;
+
+                // The five downloads run at the same time and WhenAll waits for all of them. If
+                // any fails, the catch skips the favourite check, but UpdateUI still runs in
+                // finally.
+                var ts = new List<Task>() {
+                    BelbeVoServices.GetCentres(forcedownload),
+                    BelbeVoServices.GetTypeCours(forcedownload),
+                    BelbeVoServices.GetCours(forcedownload),
+                    BelbeVoServices.GetCreneaux(forcedownload),
+                    BelbeVoServices.GetPlannings(forcedownload, from, to)
+                };
+
+                await Task.WhenAll(ts);
+
+                if (conf != null)
+                    if (conf.ClubFavorie != null)
+                    {
+                        if (conf.ClubFavorie.filiales_id != null)
+                        {
+                            // This lookup needs ListeCentres to be filled by the time WhenAll
+                            // returns. If it is null, the exception is swallowed and the favourite
+                            // icon stays unset.
+                            var cur = ListeCentres.Find(x => x.filiales_id == conf.ClubFavorie.filiales_id);
+                            if (cur != null)
+                            {
+                                this.ClubFav = true;
+                                // Image sources are set through BeginInvokeOnMainThread because,
+                                // after the awaits, this code may not be on the UI thread.
+                                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    ImgFav.Source = ImageSource.FromFile("fav_myclub.png");
+                                });
+
+                            }
+
+                        }
+
+                    }
+            }
+            catch (Exception ex)
+            {
+
+            }
+            finally
+            {
+                // UpdateUI runs in finally so the page is refreshed whether the download succeeds
+                // or fails.
+                this.UpdateUI();
+
+
+            }
+        }
+
+        private void ShowBusy()
+        {
+            try
+            {
+                this.busy.IsVisible = true;
+                this.busy.IsRunning = true;
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+
+        private void HideBusy()
+        {
+            try
+            {
+                this.busy.IsVisible = false;
+                this.busy.IsRunning = false;
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        internal void UpdateFavorite(Centre c)
+        {
+            try
+            {
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    // The handler is detached while SelectedIndex is set, so that change does not
+                    // start a second search. The search is then run once by the explicit call
+                    // below.
+                    this.pck_club.SelectedIndexChanged -= this.pck_club_SelectedIndexChanged;
+
+                    // FindIndex returns -1 when the centre is missing, which clears the picker
+                    // selection. The search then filters on an empty club id.
+                    var index = ListeCentres.FindIndex(x => x.filiales_id == c.filiales_id);
+
+                    this.pck_club.SelectedIndex = index;
+
+                    this.pck_club.SelectedIndexChanged += this.pck_club_SelectedIndexChanged;
+
+                    this.pck_SelectedIndexChanged(null, null);
+                });
+
+            }
+            catch
+            {
+
+            }
+        }
+
+        private void BindingPickers()
+        {
+
+            try
+            {
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.pck_club.ItemsSource = ListeCentres;
+                    this.pck_typeCours.ItemsSource = ListeTypeCours;
+                    this.pck_cours.ItemsSource = ListeCours;
+                    this.pck_creneaux.ItemsSource = ListeCreneaux;
+
+                });
+
+            }
+            catch (Exception ex)
+            {
+            }
+
+
+
+
+        }
+
+        private void Filter_Tapped(object sender, EventArgs e)
+        {
+
+
+        }
+
+        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                this.MainPage.ShowMenu();
+
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        private void TapGestureRecognizer_Tapped_BTCpt(object sender, EventArgs e)
+        {
+            try
+            {
+
+                compte cp = new compte { MainPage = this.MainPage };
+
+                this.Navigation.PushAsync(cp, true);
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+        private async void TapGestureRecognizer_Tapped_BT_Photo(object sender, EventArgs e)
+        {
+            try
+            {
+
+                if (!string.IsNullOrEmpty(AppInformations.UserEmail))
+                {
+
+                    string myChoice = "";
+                    if (string.IsNullOrEmpty(AppInformations.UrlPhoto))
+                    {
+                        // The action sheet returns the button text, and the branches below match
+                        // those exact strings. Renaming a button means changing both places.
+                        // "Supprimer" is only offered when a photo path is stored.
+                        myChoice = await this.DisplayActionSheet("Choisissez une action.", "Fermer", null, "Consulter ma photo", "Choisir une image dans la bibliothèque", "Prendre une photo");
+                    }
+                    else
+                    {
+                        myChoice = await this.DisplayActionSheet("Choisissez une action.", "Fermer", null, "Consulter ma photo", "Choisir une image dans la bibliothèque", "Prendre une photo", "Supprimer");
+
+                    }
+                    if (myChoice == "Prendre une photo")
+                    {
+                        CameraPage cp = new CameraPage
+                        {
+                            ConfigCamera = this.conf
+                        };
+
+                        cp.OnPhotoResult += this.CameraPage_OnPhotoResult;
+
+
+                        await this.Navigation.PushModalAsync(cp, true);
+                    }
+                    else if (myChoice == "Choisir une image dans la bibliothèque")
+                    {
+                        var file = await MediaPicker.PickPhotoAsync();
+
+                        if (file == null)
+                        {
+
+                            return;
+                        }
+
+
+                        this.ShowBusy();
+                        // The upload runs on a worker thread. A null result is treated as failure,
+                        // and in that case the stored path and the image are left unchanged.
+                        var res = await Task.Run(() =>
+                          BelbeVo.BelbeVoServices.SendPicture2(file.FullPath)
+                        );
+
+                        this.HideBusy();
+
+
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            if (res != null)
+                            {
+                                ImgProfilAccount.Source = ImageSource.FromFile(file.FullPath);
+
+
+                                if (!String.IsNullOrEmpty(file.FullPath))
+                                {
+                                    AppInformations.UrlPhoto = file.FullPath;
+
+                                    // The local file path is saved in both AppInformations and
+                                    // Application properties, so it survives restarts.
+                                    // SavePropertiesAsync is not awaited.
+                                    Application.Current.Properties ["UrlPhoto"] = file.FullPath;
+                                    Application.Current.SavePropertiesAsync();
+                                }
+
+                                this.DisplayAlert("Enregistrer une photo", "OK", "OK");
+                            }
+                            else
+                            {
+                                this.DisplayAlert("Prendre une photo", "Ooouups ! un problème est survenu...", "OK");
+                            }
+
+                        });
+
+                    }
+                    else if (myChoice == "Consulter ma photo")
+                    {
+                        PhotoPage pp = new PhotoPage
+                        {
+                            ConfigCamera = this.conf
+                        };
+
+
+                        await this.Navigation.PushModalAsync(pp, true);
+                    }
+                    else if (myChoice == "Supprimer")
+                    {
+                        try
+                        {
+                            if (!string.IsNullOrEmpty(AppInformations.UrlPhoto))
+                            {
+                                var fl = AppInformations.UrlPhoto;
+
+                               
+
+                                // The stored path is cleared whatever Delete returns, so the local
+                                // state is reset even if the server call reports no success.
+                                var res = await Task.Run(() =>
+                               BelbeVo.BelbeVoServices.Delete(fl)
+                               );
+                                AppInformations.UrlPhoto = "";
+
+                               Application.Current.Properties["UrlPhoto"] = "";
+                               Application.Current.SavePropertiesAsync();
+
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    ImgProfilAccount.Source = ImageSource.FromFile("profil.png");
+                                    this.DisplayAlert("Supprimer", "Supression réussie", "OK");
+
+                                 });
+                            }
+                           
+
+
+                        }
+                        catch (Exception ex)
+                        {
+
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+
+            }
+            finally
+            {
+
+            }
+        }
+
+        private async void CameraPage_OnPhotoResult(PhotoResultEventArgs result)
+        {
+
+            Device.BeginInvokeOnMainThread(() =>
+              {
+                  if (result.Tag != null)
+                  {
+
+
+                      if (result.ResultFile != null)
+                      {
+                      }
+                  }
+              });
+        }
+
+
+        private void lbl_initRecherche_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                // ItemsSource is set to null before rebinding, so each picker drops its selection.
+                // Rebinding the same list instances alone would not reset them.
+                this.pck_club.ItemsSource = null;
+                this.pck_cours.ItemsSource = null;
+                this.pck_typeCours.ItemsSource = null;
+                this.pck_creneaux.ItemsSource = null;
+                this.BindingPickers();
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.listViewRecherche.ItemsSource = null;
+                    this.grdListeViewRecherche.IsVisible = false;
+                    this.lbl_no_event.IsVisible = false;
+                    this.lbl_Club.Text = "";
+                });
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+
+
+
+        private async void pck_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                this.ShowBusy();
+
+                var x = this.pck_club.SelectedIndex;
+                var y = this.pck_typeCours.SelectedIndex;
+                var z = this.pck_cours.SelectedIndex;
+                var w = this.pck_creneaux.SelectedIndex;
+
+                string club_id = "";
+                string typeCours_id = "";
+                string cours_id = "";
+                string creneau_id = "";
+
+
+                if (x > -1)
+                {
+                    var centreSelect = ListeCentres [x];
+                    if (centreSelect != null)
+                    {
+                        club_id = centreSelect.filiales_id;
+                    }
+                }
+
+                // The club filter always runs first. With no club selected club_id stays "", so
+                // only plannings with an empty filiales_id match, and the usual result is an empty
+                // list.
+                var flPlanning = this.ListePlanning.Where(v => v.filiales_id == club_id).ToList();
+
+                if (flPlanning == null)
+                {
+                    return;
+                }
+                // On an empty result the method returns before the UI block runs. The list and the
+                // "no event" label keep whatever they showed before; only the finally block hides
+                // the busy indicator.
+                if (flPlanning.Count <= 0)
+                {
+                    return;
+
+                }
+
+                if (y > -1)
+                {
+                    var typeCoursSelect = this.ListeTypeCours [y];
+                    if (typeCoursSelect != null)
+                    {
+                        typeCours_id = typeCoursSelect.type_cours_id;
+
+                        // Each later filter narrows the previous result, so type, class and slot
+                        // combine with AND. A picker at index -1 adds no condition.
+                        flPlanning = flPlanning.Where(v => v.cours.type_cours_id == typeCours_id).ToList();
+                    }
+                }
+                if (z > -1)
+                {
+                    var CoursSelect = this.ListeCours [z];
+                    if (CoursSelect != null)
+                    {
+                        cours_id = CoursSelect.cours_id;
+
+                        // The class picker's cours_id is matched against horaires_cours_id, and
+                        // the slot's creneaux_id against horaires_creneaux_id, not against fields
+                        // named cours_id.
+                        flPlanning =
+                            flPlanning.Where(v => v.horaires_cours_id == cours_id).ToList();
+                    }
+
+
+                }
+
+                if (w > -1)
+                {
+                    var CreneauSelect = this.ListeCreneaux [w];
+                    if (CreneauSelect != null)
+                    {
+                        creneau_id = CreneauSelect.creneaux_id;
+
+                        flPlanning =
+                            flPlanning.Where(v => v.horaires_creneaux_id == creneau_id).ToList();
+                    }
+
+
+                }
+
+
+
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                {
+                    this.listViewRecherche.ItemsSource = null;
+                    if (flPlanning.Count > 0)
+                    {
+
+                        // The list is sorted by horaires_debutFormat, but ScrollTo gets
+                        // flPlanning[0] from the unsorted list, which may not be the first row
+                        // shown.
+                        this.listViewRecherche.ItemsSource = flPlanning.OrderBy(p => p.horaires_debutFormat).ToList();
+
+                        this.listViewRecherche.ScrollTo(flPlanning [0], ScrollToPosition.Start, true);
+
+                        this.grdListeViewRecherche.IsVisible = true;
+                        this.lbl_no_event.IsVisible = false;
+
+                        this.grd_club.IsVisible = true;
+                        this.grd_EnteteFilter.IsVisible = true;
+                        this.grd_Filter.IsVisible = false;
+
+                        this.grd_Days.IsVisible = true;
+                    }
+                    else
+                    {
+                        this.grdListeViewRecherche.IsVisible = false;
+                        this.lbl_no_event.IsVisible = true;
+                        this.grd_EnteteFilter.IsVisible = true;
+                        this.grd_Filter.IsVisible = false;
+                    }
+                });
+
+
+
+
+            }
+            catch (Exception ex)
+            {
+
+            }
+            finally
+            {
+                this.HideBusy();
+
+
+            }
+        }
+
+        private void Cell_OnAppearing(object sender, EventArgs e)
+        {
+            try
+            {
+
+                // FindByName is called before the View null check. A null View throws here, and
+                // the catch hides it.
+                ViewCell cellule = (ViewCell)sender;
+                Label coursLibelle = (Label)cellule.View.FindByName("lbl_cours");
+                Label profNom = (Label)cellule.View.FindByName("lbl_prof");
+                if (cellule.View != null)
+                {
+                    if (isRowEven)
+                    {
+                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#ffffff");
+                        cellule.View.BackgroundColor = v1ColorFromHex;
+                    }
+                    else
+                    {
+                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#fff6f7");
+                        cellule.View.BackgroundColor = v1ColorFromHex;
+                    }
+                }
+                // The flag flips on every cell, even when View is null, so the stripe sequence
+                // keeps moving.
+                isRowEven = !isRowEven;
+                if (cellule.View != null)
+                {
+                    // Status colours are applied after the stripe and override it. Event styling
+                    // is checked on both the teacher and the class label, and the last match wins.
+                    if (profNom != null && (profNom.Text.Trim() == "Cours Annulé" || profNom.Text.ToLower().Trim() == "cours annulé"))
+                    {
+
+                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#e84248");
+                        cellule.View.BackgroundColor = v1ColorFromHex;
+                    }
+
+                    if (profNom != null && (profNom.Text.Trim() == "Evènement" || profNom.Text.ToLower().Trim() == "événement"))
+                    {
+
+                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#fac024");
+                        cellule.View.BackgroundColor = v1ColorFromHex;
+                    }
+
+                    if (coursLibelle != null && (coursLibelle.Text.Trim() == "Evènement" || coursLibelle.Text.ToLower().Trim() == "événement"))
+                    {
+
+                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#fac024");
+                        cellule.View.BackgroundColor = v1ColorFromHex;
+                    }
+
+
+                    // For these class labels the teacher name is blanked. There is no null check
+                    // on profNom here, and a missing label is caught by the catch.
+                    if (coursLibelle != null && coursLibelle.Text.Trim().ToLower() == "stagiaire stagiaire")
+                    {
+
+                        profNom.Text = "";
+                    }
+
+                    if (coursLibelle != null && coursLibelle.Text.Trim().ToLower() == "stagiaires stagiaires")
+                    {
+
+                        profNom.Text = "";
+                    }
+
+
+                    if (profNom != null && profNom.Text.Trim().ToLower() == "derichebourg")
+                    {
+
+                        profNom.Text = "";
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+
+
+
+        private void AddCalendar_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+
+                // The tapped element's CommandParameter carries horaires_id. A null Parameter
+                // throws before the ?? applies, and the catch swallows it.
+                var HoraireID = ((TappedEventArgs)e).Parameter.ToString() ?? "";
+
+                if (!string.IsNullOrEmpty(HoraireID))
+                {
+                    var h = ListePlanning.Find(x => x.horaires_id == HoraireID);
+                    if (h != null)
+                    {
+                        var centre = this.GetCentreSelect(h.filiales_id);
+
+                        // Start and end are parsed with DateTime.Parse, so the result depends on
+                        // the device culture. A parse failure aborts the calendar entry without
+                        // any message.
+                        var d1 = DateTime.Parse(h.horaires_debut);
+                        var d2 = DateTime.Parse(h.horaires_fin);
+
+                        // The calendar title always uses the French translation of the class
+                        // label. If centre is null the concatenation throws, and nothing is added.
+                        MainPage.AddCalendar(
+                                    d1, d2,
+                                   h.cours.cours_translation.fr.cours_libelle,
+                                 centre.filiales_nom + " " + centre.filiales_adresse,
+                                 h.horaires_prof, false, AppointmentReminder.none, AppointmentStatus.busy);
+
+
+
+                    }
+                }
+
+
+
+
+
+
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+
+
+        private async void lbl_Cours_Clicked(object sender, EventArgs e)
+        {
+            try
+            {
+                this.ShowBusy();
+                var HoraireID = ((TappedEventArgs)e).Parameter.ToString() ?? "";
+
+                if (!string.IsNullOrEmpty(HoraireID))
+                {
+                    var h = ListePlanning.Find(x => x.horaires_id == HoraireID);
+                    if (h != null)
+                    {
+                        var centre = this.GetCentreSelect(h.filiales_id);
+
+                        var d1 = DateTime.Parse(h.horaires_debut);
+                        var d2 = DateTime.Parse(h.horaires_fin);
+
+                        string isFavorite = "false";
+
+                        if (!string.IsNullOrEmpty(AppInformations.UserEmail))
+                        {
+                            // The favourite lookup is only made for a signed-in user. Otherwise
+                            // the detail page opens with "false".
+                            var favorite = await BelbeVoServices.SendGetFavoriteCour(AppInformations.UserEmail, h.cours_id);
+
+                            if (favorite != null)
+                            {
+                                isFavorite = favorite.response;
+                            }
+                        }
+                        var detailPlanning = new detailPlanning
+                        {
+                            coursFavorie = isFavorite,
+                            CommandWith = "7",
+                            planning = h,
+                            centre = centre
+                        };
+
+
+                        // PushAsync is not awaited, so finally hides the busy indicator while the
+                        // push is still running.
+                        this.Navigation.PushAsync(detailPlanning);
+
+
+
+                    }
+                }
+
+            }
+            catch (Exception ex)
+            {
+
+            }
+            finally
+            {
+                this.HideBusy();
+            }
+        }
+
+        private Centre GetCentreSelect(string filliale_id)
+        {
+            Centre cnselect = null;
+            try
+            {
+
+
+                cnselect = this.ListeCentres.Find(x => x. filiales_id == filliale_id);
+
+
+
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return cnselect;
+        }
+
+        internal void TapGestureRecognizer_Tapped_Title(object sender, EventArgs e)
+        {
+            try
+            {
+                accueil cp = new accueil { MainPage = this.MainPage };
+
+                this.Navigation.PushAsync(cp, true);
+            }
+            catch (Exception ex)
+            {
+
+            }
+        }
+
+
+        private async void Favorite_Tapped(object sender, EventArgs e)
+        {
+
+            try
+            {
+                this.ShowBusy();
+
+                if (!string.IsNullOrEmpty(AppInformations.UserEmail))
+                {
+                    // When ClubFav is true, a tap removes the favourite by sending an empty club
+                    // id. The flag and icon are cleared without checking the response.
+                    if (this.ClubFav)
+                    {
+                        var json = await BelbeVoServices.SendUpdateFavorite("", AppInformations.UserEmail);
+
+
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                        {
+                            ImgFav.Source = ImageSource.FromFile("fav_clear.png");
+                        });
+
+
+                        this.ClubFav = false;
+                    }
+                    else
+                    {
+                        if (this.pck_club.SelectedIndex > -1)
+                        {
+                            var centreSelect = ListeCentres [this.pck_club.SelectedIndex];
+                            if (centreSelect != null)
+                            {
+                                var result = await BelbeVoServices.SendUpdateFavorite(centreSelect.filiales_id, AppInformations.UserEmail);
+
+                                if (result != null)
+                                {
+                                    if (result.response != null)
+                                    {
+
+                                        // Adding a favourite is only shown as done when the server
+                                        // returns a non-null response. Otherwise the flag and icon
+                                        // stay unchanged.
+                                        this.ClubFav = true;
+
+
+
+
+                                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                                        {
+                                            ImgFav.Source = ImageSource.FromFile("fav_myclub.png");
+                                        });
+
+
+
+                                    }
+                                }
+
+
+
+                            }
+                        }
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            finally
+            {
+                this.HideBusy();
+
+            }
+
+        }
+
+        private void Search_Tapped(object sender, EventArgs e)
+        {
+
+            try
+            {
+                this.btn_WeekNext.Text = "Semaine suivante";
+                // A search resets the week offset to "0" and highlights day 0, so lbl_Day_Tapped
+                // computes dates from the current week again.
+                this.btn_WeekNext.CommandParameter = "0";
+                var ColorActiveDay = Xamarin.Forms.Color.FromHex("#0f69af");
+
+                var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#5594c4");
+
+                this.GRD_D0.BackgroundColor = ColorActiveDay;
+                this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                this.displayDays(0);
+
+
+                // This toggles between the filter panel and the results view. Each state hides
+                // what the other one shows.
+                if (this.grd_Filter.IsVisible)
+                {
+                    this.grd_Filter.IsVisible = false;
+                    this.grd_EnteteFilter.IsVisible = true;// agrandie entete
+                    this.grd_club.IsVisible = true;//afficher club
+                    this.grd_Days.IsVisible = true; // afficher jour
+                    this.lbl_no_event.IsVisible = true;
+                    this.grdListeViewRecherche.IsVisible = true;
+                }
+                else
+                {
+                    this.grd_Filter.IsVisible = true;
+                    this.grd_EnteteFilter.IsVisible = false;//retetir entete
+                    this.grd_club.IsVisible = false;//retirer club
+                    this.grd_Days.IsVisible = false; // retir jour
+                    this.lbl_no_event.IsVisible = false;
+                    this.grdListeViewRecherche.IsVisible = false;
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+        private void lbl_Day_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                var ColorActiveDay = Xamarin.Forms.Color.FromHex("#0f69af");
+
+                var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#5594c4");
+                if (sender == GRD_D0)
+                {
+                    this.GRD_D0.BackgroundColor = ColorActiveDay;
+                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                }
+                else if (sender == GRD_D1)
+                {
+                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D1.BackgroundColor = ColorActiveDay;
+                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+
+                }
+                else if (sender == GRD_D2)
+                {
+                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D2.BackgroundColor = ColorActiveDay;
+                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+
+                }
+                else if (sender == GRD_D3)
+                {
+                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D3.BackgroundColor = ColorActiveDay;
+                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                }
+                else if (sender == GRD_D4)
+                {
+                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D4.BackgroundColor = ColorActiveDay;
+                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                }
+                else if (sender == GRD_D5)
+                {
+                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D5.BackgroundColor = ColorActiveDay;
+                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                }
+                else if (sender == GRD_D6)
+                {
+                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D6.BackgroundColor = ColorActiveDay;
+                }
+
+
+
+                if (sender != null)
+                {
+                    var Value = ((TappedEventArgs)e).Parameter.ToString() ?? "";
+
+                    if (!string.IsNullOrEmpty(Value))
+                    {
+
+
+                        double o = 0;
+
+                        double.TryParse(Value, out o);
+
+                        int w = 0;
+
+                        int.TryParse(btn_WeekNext.CommandParameter.ToString(), out w);
+
+
+                        // dateActive is today plus the tapped day offset plus seven days per week
+                        // step read from btn_WeekNext.CommandParameter. Example: Parameter "3"
+                        // with CommandParameter "1" gives today plus 10 days. A value that fails
+                        // to parse counts as 0, so a bad parameter shows today.
+                        dateActive = DateTime.Now.AddDays(o + (w * 7));
+
+                        List<Planning2> lsJ;
+
+                        // Dates are compared as "dd-MM-yyyy" strings so only the calendar day
+                        // counts, not the time of day.
+                        if (dateActive.ToString("dd-MM-yyyy") == DateTime.Now.ToString("dd-MM-yyyy"))
+                        {
+                            // For today only, classes whose start time has already passed are
+                            // dropped. Other days show every class whose horaires_date matches
+                            // "yyyy-MM-dd".
+                            lsJ = ListePlanning.Where(x => x.horaires_debut_DateTime >= DateTime.Now && x.horaires_date == DateTime.Now.ToString("yyyy-MM-dd")).ToList();
+                        }
+                        else
+                        {
+                            lsJ = ListePlanning.Where(x => x.horaires_date == dateActive.ToString("yyyy-MM-dd")).ToList();
+                        }
+
+
+
+                        Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    this.listViewRecherche.ItemsSource = null;
+                                    if (lsJ != null && lsJ.Count > 0)
+                                    {
+
+                                        this.listViewRecherche.ItemsSource = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
+
+                                        this.listViewRecherche.ScrollTo(lsJ [0], ScrollToPosition.Start, true);
+                                        this.grdListeViewRecherche.IsVisible = true;
+                                        this.lbl_no_event.IsVisible = false;
+
+
+                                        this.grd_club.IsVisible = true;
+                                        this.grd_EnteteFilter.IsVisible = true;
+                                        this.grd_Filter.IsVisible = false;
+
+                                        this.grd_Days.IsVisible = true;
+
+
+                                    }
+                                    else
+                                    {
+                                        this.grdListeViewRecherche.IsVisible = false;
+                                        this.lbl_no_event.IsVisible = true;
+                                        this.grd_EnteteFilter.IsVisible = true;
+                                        this.grd_Filter.IsVisible = false;
+                                    }
+
+                                });
+
+                    }
+                }
+
+
+
+
+
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+
+
+
+
+    }
+
+
+
+
+}
