@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 using FFImageLoading;
 using FFImageLoading.Forms;
-using FFImageLoading.Transformations;
 using HtmlAgilityPack;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;

@@ -211,7 +211,7 @@ namespace BelbeVo
 				{
 					using (var client = new HttpClient())
 					{
-						using (var response = await client.GetAsync(url))
+						using (var response = await client.GetAsync(ServerUrl(url)))
 						{
 							using (HttpContent content = response.Content)
 							{
@@ -261,7 +261,7 @@ namespace BelbeVo
 				{
 					using (var client = new HttpClient())
 					{
-						using (var response = await client.GetAsync(url))
+						using (var response = await client.GetAsync(ServerUrl(url)))
 						{
 							using (HttpContent content = response.Content)
 							{
@@ -508,6 +508,19 @@ namespace BelbeVo
 			{
 				return null;
 			}
+		}
+
+		/// <summary>
+		/// Where the setting BELBEVO_SERVER names a server (for example http://127.0.0.1:5080),
+		/// the scheme and host of an https:// address are replaced by it; unset, the address stays
+		/// as written.
+		/// </summary>
+		public static string ServerUrl(string url)
+		{
+			string server = Environment.GetEnvironmentVariable("BELBEVO_SERVER");
+			if (string.IsNullOrEmpty(server) || !url.StartsWith("https://")) return url;
+			int path = url.IndexOf('/', "https://".Length);
+			return server.TrimEnd('/') + (path < 0 ? "/" : url.Substring(path));
 		}
 
 		public static string Thumbnailizer(string url, int width)

@@ -1,4 +1,3 @@
-using Plugin.Geolocator;
 using System;
 using Xamarin.Forms;
 

@@ -1,5 +1,4 @@
 using BelbeVo.Class;
-using BelbeVo.Service;
 using HtmlAgilityPack;
 using System;
 using System.Collections.Generic;
@@ -9,7 +8,6 @@ using Xamarin.Forms;
 
 using BelbeVo;
 using Xamarin.Forms.Maps;
-using Plugin.Geolocator;
 using Xamarin.Forms.PlatformConfiguration;
 using System.Net.Http;
 using System.Xml.Serialization;
@@ -18,7 +16,6 @@ using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Plugin.Permissions.Abstractions;
 using System.Globalization;
 using FFImageLoading.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Newtonsoft.Json;
 
 

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BelbeVo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class plannings : ContentPage
     {
         /// <summary>

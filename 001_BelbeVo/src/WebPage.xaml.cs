@@ -1,4 +1,3 @@
-using FFImageLoading.Forms.Args;
 using System;
 using System.Linq;
 using Xamarin.Forms;

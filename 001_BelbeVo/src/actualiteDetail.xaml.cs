@@ -1,7 +1,6 @@
 using System;
 using BelbeVo.Class;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace BelbeVo
 {

@@ -12,7 +12,6 @@ using BelbeVo.Class;
 
 namespace BelbeVo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class club : ContentPage
     {
 	   
@@ -20,21 +19,6 @@ namespace BelbeVo
 	    {
 		    InitializeComponent ();
             
-        }
-
-        private async void BT_Close_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                // The selected centre is cleared before closing, so the next page instance does
-                // not show this club's data.
-                CentreSelect = null;
-                await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync();
-            }
-            catch (Exception ex)
-            {
-                
-            }
         }
 
         private void displayInfo()

@@ -1,4 +1,3 @@
-using Plugin.Geolocator;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,7 +9,6 @@ using FFImageLoading.Forms;
 
 namespace BelbeVo
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class club : ContentPage
     {
         private async void Row_Tapped(object sender, EventArgs e)

@@ -6,7 +6,6 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 namespace BelbeVo
 {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class club : ContentPage
 	{
 		private sealed partial class cs
@@ -153,7 +152,7 @@ namespace BelbeVo
 				return new RowDefinition { Height = (GridLength)height };
 			}
 
-			private static void AddTap(View view, EventHandler handler)
+			private static void AddTap(Xamarin.Forms.View view, EventHandler handler)
 			{
 				var tap = new TapGestureRecognizer();
 				tap.Tapped += handler;

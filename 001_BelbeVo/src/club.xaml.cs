@@ -292,28 +292,6 @@ namespace BelbeVo
 
 
 
-        private void BindingPickers()
-        {
-            try
-            {
-                // This may run after an await on a background thread. Binding sources are set on
-                // the UI thread.
-                Device.BeginInvokeOnMainThread(() =>
-                {
-
-
-                    pck_typeCours.ItemsSource = ListeTypeCours;
-                    pck_cours.ItemsSource = ListeCours;
-                    pck_creneaux.ItemsSource = ListeCreneaux;
-                });
-            }
-            catch (Exception)
-            {
-
-            }
-        }
-
-
         private void lbl_initRecherche_Clicked(object sender, EventArgs e)
         {
             try

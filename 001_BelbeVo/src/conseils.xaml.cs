@@ -11,7 +11,6 @@ namespace BelbeVo
 	using Class;
 
 	using Xamarin.Forms.Xaml;
-	using FFImageLoading.Cache;
 	using FFImageLoading.Forms;
 
 	[XamlCompilation(XamlCompilationOptions.Compile)]

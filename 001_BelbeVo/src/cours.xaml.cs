@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using BelbeVo.Class;
 using BelbeVo;
-using BelbeVo.DataManager;
 
 namespace BelbeVo
 {

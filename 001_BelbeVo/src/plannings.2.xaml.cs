@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BelbeVo.Class;
-using BelbeVo.ws;
 
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 
-using Plugin.Geolocator;
-using Plugin.Geolocator.Abstractions;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -379,23 +379,6 @@ namespace BelbeVo
             }
         }
 
-        private async void CameraPage_OnPhotoResult(PhotoResultEventArgs result)
-        {
-
-            Device.BeginInvokeOnMainThread(() =>
-              {
-                  if (result.Tag != null)
-                  {
-
-
-                      if (result.ResultFile != null)
-                      {
-                      }
-                  }
-              });
-        }
-
-
         private void lbl_initRecherche_Clicked(object sender, EventArgs e)
         {
             try

@@ -1,5 +1,4 @@
 using BelbeVo.Class;
-using BelbeVo.Layout;
 
 namespace BelbeVo.Class
 {

@@ -1,4 +1,3 @@
-using BelbeVo.Layout;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;

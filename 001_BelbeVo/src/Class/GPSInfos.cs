@@ -1,4 +1,3 @@
-using BelbeVo.Layout;
 
 namespace BelbeVo.Class
 {
