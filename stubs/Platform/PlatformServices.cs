@@ -54,7 +54,7 @@ namespace Platform
             return await response.Content.ReadAsStreamAsync();
         }
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Storage();
 
         public void OpenUriAction(Uri uri) => Phone.Report("opened outside: " + uri.OriginalString, uri);
 
@@ -93,6 +93,28 @@ namespace Platform
                 timer?.Dispose();
                 timer = null;
             }
+        }
+    }
+
+    /// <summary>The app's isolated storage (Xamarin.Forms keeps its image cache there): a folder of the phone.</summary>
+    class Storage : IIsolatedStorageFile
+    {
+        static string PathOf(string path) => Path.Combine(Phone.Folder, "isolated", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(PathOf(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(PathOf(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(PathOf(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(PathOf(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(PathOf(path)));
+            return Task.FromResult<Stream>(new FileStream(PathOf(path), mode, access, share));
         }
     }
 

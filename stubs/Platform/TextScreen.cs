@@ -205,6 +205,7 @@ namespace Platform
         static string Name(Element e)
         {
             if (e is Image image && image.Source is FileImageSource file) return file.File;
+            if (e is Image picture && picture.Source is UriImageSource uri) return "picture " + uri.Uri.AbsolutePath + uri.Uri.Query;
             return string.IsNullOrEmpty(e.StyleId) ? e.GetType().Name : e.StyleId;
         }
 
