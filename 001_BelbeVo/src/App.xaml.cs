@@ -59,13 +59,14 @@ namespace BelbeVo
             }
         }
 
-        protected override void OnStart()
+        protected override async void OnStart()
         {
             try
             {
-                // Topics from DataHelper are subscribed before the shared "general" topic; a throw
-                // in the first call skips the second.
-                CrossFirebasePushNotification.Current.Subscribe(DataHelper.GetNotifSubs());
+                // The topics the pages saved in config.xml are subscribed (DataHelper's default
+                // list while there is no config.xml yet), before the shared "general" topic; a
+                // throw in the first call skips the second.
+                CrossFirebasePushNotification.Current.Subscribe((await DataHelper.GetConf())?.Notifications ?? DataHelper.GetNotifSubs());
                 CrossFirebasePushNotification.Current.Subscribe("general");
 
                 // OnStart adds another empty handler each time it runs, on top of the one added in

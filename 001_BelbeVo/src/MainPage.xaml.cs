@@ -154,6 +154,11 @@ namespace BelbeVo
                             alertesPage = new alertes { MainPage = this };
                             Detail = new NavigationPage(alertesPage);
                         }
+                        if (item.TargetType == typeof(AProposPage))
+                        {
+                            aproposPage = aproposPage ?? new AProposPage { MainPage = this };
+                            Detail = new NavigationPage(aproposPage);
+                        }
 
                         // Clearing the selection lets the same entry be chosen again; without it
                         // ItemSelected would not fire for a repeat tap.
@@ -179,8 +184,12 @@ namespace BelbeVo
             }
         }
 
+        /// <summary>
+        /// Downloads the clubs again; the clubs page fills DataCentres.
+        /// </summary>
         public void ForceDownload()
         {
+            clubsPage.DownloadData(true);
         }
 
         /// <summary>

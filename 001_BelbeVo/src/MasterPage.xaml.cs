@@ -148,10 +148,10 @@ namespace BelbeVo
 
                         if (MenuI != null)
                         {
-                            // Entries are sorted by menus_ordre before the UI pass, so the list
-                            // order follows that field rather than the order of the downloaded
-                            // JSON.
-                            this.MenuI = MenuI.OrderBy(x => x.menus.menus_ordre).ToList();
+                            // Entries are sorted by the number in menus_ordre before the UI
+                            // pass, so the list order follows that field rather than the order of
+                            // the downloaded JSON.
+                            this.MenuI = MenuI.OrderBy(x => { int.TryParse(x.menus.menus_ordre, out int ordre); return ordre; }).ToList();
 
                             // Adding to masterPageItems and resetting the ListView happen on the
                             // main thread, because DownloadData resumes after an await and may not

@@ -15,9 +15,20 @@ namespace BelbeVo
             try
             {
                 WB.Source = url;
+            }
+            catch (Exception ex) { }
+        }
 
-                // Each call to this method adds one more handler, and none of them is ever
-                // removed.
+        public WebPage()
+        {
+            InitializeComponent();
+
+
+            try
+            {
+                NavigationPage.SetHasNavigationBar(this, false);
+                // Added once: PDF links of every page this shared instance shows are opened
+                // outside.
                 WB.Navigating += (sender, e) =>
                 {
                     // This matches any absolute URL containing "pdf" anywhere in it, in any letter
@@ -32,18 +43,6 @@ namespace BelbeVo
                         e.Cancel = true;
                     }
                 };
-            }
-            catch (Exception ex) { }
-        }
-
-        public WebPage()
-        {
-            InitializeComponent();
-
-
-            try
-            {
-                NavigationPage.SetHasNavigationBar(this, false);
 
                 var gesture = new TapGestureRecognizer();
                 gesture.Tapped += TapGestureRecognizer_Tapped;

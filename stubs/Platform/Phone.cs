@@ -75,6 +75,7 @@ namespace Platform
                 Dialogs.Clear(); OpenedUris.Clear(); Shared.Clear(); Crashes.Clear(); Events.Clear(); answers.Clear();
             }
             Quitting = false;
+            Plugin.FirebasePushNotification.CrossFirebasePushNotification.Current.Reset();
             loop = new Loop();
             Device.PlatformServices = new PlatformServices();
             Device.Info = new ScreenInfo();
@@ -320,7 +321,8 @@ namespace Platform
 
             public override void Post(SendOrPostCallback d, object state)
             {
-                if (!queue.IsAddingCompleted) queue.Add((d, state));
+                try { queue.Add((d, state)); }
+                catch (InvalidOperationException) { } // a phone switched off drops what it is given
             }
 
             public override void Send(SendOrPostCallback d, object state)

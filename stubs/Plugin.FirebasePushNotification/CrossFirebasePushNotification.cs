@@ -72,6 +72,15 @@ namespace Plugin.FirebasePushNotification
             return Task.CompletedTask;
         }
 
+        /// <summary>Another device: no topic subscribed, nobody listening.</summary>
+        public void Reset()
+        {
+            lock (topics) topics.Clear();
+            OnTokenRefresh = null;
+            OnNotificationReceived = null;
+            OnNotificationOpened = null;
+        }
+
         /// <summary>A push with this data arrives and the user opens it.</summary>
         public void OpenNotification(IDictionary<string, object> data)
         {
