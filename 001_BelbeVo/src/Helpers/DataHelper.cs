@@ -181,7 +181,7 @@ namespace BelbeVo.Helpers
                                     OnDownloadSuccess(this, myArgs);
 
                                     //Nous supprimons le fichier du répertoire
-                                    saveAndLoad.DeleteFile(myDateAndNameFile[0]);
+                                    saveAndLoad.DeleteFile(fileForData);
 
                                     //Sauvegarde du fichier sous le nouveau format
                                     myNameSaveFile += ToolsHelper.ConvertDateTimeToTicks(DateTime.UtcNow).ToString() + "].tmp";
@@ -221,7 +221,7 @@ namespace BelbeVo.Helpers
                         HttpResponseMessage response2 = await ToolsHelper.DownloadFlux(typeDownload, url, param);
                         if (response2.IsSuccessStatusCode)
                         {
-                            myArgs = new ResultArgs(await response2.Content.ReadAsByteArrayAsync(), "Récupération des données réussie!", "Données bien récupérées", ToolsHelper.TypeEvent.SuccessClassic_Local);
+                            myArgs = new ResultArgs(await response2.Content.ReadAsByteArrayAsync(), "Récupération des données réussie!", "Données bien récupérées", ToolsHelper.TypeEvent.SuccessClassic_NewData);
                             OnDownloadSuccess(this, myArgs);
 
                             myNameSaveFile += ToolsHelper.ConvertDateTimeToTicks(DateTime.UtcNow).ToString() + "].tmp";

@@ -30,9 +30,9 @@ namespace BelbeVo.View.ContentViews
         {
             try
             {
-                // Opens the current source outside the app; a bad URI is swallowed, so the tap
+                // Opens the current address outside the app; a bad URI is swallowed, so the tap
                 // does nothing.
-                Device.OpenUri(new Uri(viewwebPDF.Source.ToString()));
+                Device.OpenUri(new Uri(((UrlWebViewSource)viewwebPDF.Source).Url));
             }
             catch (Exception)
             {
