@@ -25,10 +25,11 @@ namespace BelbeVo
 
         /// <summary>
         /// Handler shared by all ten overlay thumbnails in the XAML strip; each tap passes its
-        /// image file name as CommandParameter, but the body does nothing.
+        /// image file name as CommandParameter, which becomes the chosen overlay.
         /// </summary>
         protected async void TapGestureRecognizer_Tapped_Filter(object sender, EventArgs e)
         {
+            OverLSelect = ((TappedEventArgs)e).Parameter.ToString();
         }
     }
 }

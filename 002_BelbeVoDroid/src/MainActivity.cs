@@ -24,6 +24,7 @@ namespace BelbeVo.Droid
         {
             DependencyService.Register<ISaveAndLoad, SaveAndLoad>();
             DependencyService.Register<ICalendarConnector, CalendarConnector>();
+            CameraPageRenderer.Register();
             LoadApplication(new App());
         }
 

@@ -157,6 +157,12 @@ namespace Platform
                     text.AppendLine(indent + "    " + string.Join("  ", Enumerable.Range(0, picker.Items.Count).Select(i => i + ":" + PickerItem(picker, i))));
                     return;
             }
+            if (e is Image picture && picture.Source is StreamImageSource stream && !Tappable(e))
+            {
+                using (var bytes = stream.Stream(System.Threading.CancellationToken.None).Result)
+                    text.AppendLine(indent + "picture (" + bytes.Length + " bytes)");
+                return;
+            }
             if (Tappable(e) || e is Label || e is InputView || e is ActivityIndicator)
             {
                 var line = Inline(e, true);
