@@ -334,5 +334,15 @@ namespace BelbeVo
             {
             }
         }
+
+        /// <summary>
+        /// An alert on one session: the session put in the device calendar with its alert
+        /// (a reminder 15 minutes before).
+        /// </summary>
+        public void AddAlerteHoraire(Planning2 horaire)
+        {
+            AddCalendar(DateTime.Parse(horaire.horaires_debut), DateTime.Parse(horaire.horaires_fin), horaire.cours.cours_translation.fr.cours_libelle,
+                horaire.filiales_name, horaire.horaires_prof, false, AppointmentReminder.fifteen, AppointmentStatus.busy);
+        }
     }
 }

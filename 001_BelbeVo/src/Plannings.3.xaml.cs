@@ -6,6 +6,18 @@ namespace BelbeVo
 {
     public partial class plannings : ContentPage
     {
+        // Les éléments que construit InitializeComponent
+        private Image BTMenu, BTAppPhoto, BTCpt, titre, ImgFav;
+        private Grid grd_EnteteFilter, grd_Filter, grd_club, grd_Days, grdListeViewRecherche;
+        private Grid GRD_D0, GRD_D1, GRD_D2, GRD_D3, GRD_D4, GRD_D5, GRD_D6;
+        private ColumnDefinition col_D0, col_D1, col_D2, col_D3, col_D4, col_D5, col_D6;
+        private Label lbl_Favorite, lbl_Search, lbl_Club, lbl_no_event;
+        private Label lbl_D0, lbl_D1, lbl_D2, lbl_D3, lbl_D4, lbl_D5, lbl_D6;
+        private Picker pck_club, pck_typeCours, pck_cours, pck_creneaux;
+        private Button lbl_Recherche, lbl_initRecherche, btn_WeekNext;
+        private ListView listViewRecherche;
+        private ActivityIndicator busy;
+
         /// <summary>
         /// Construction de la page : en-tête, filtres, club, jours de la semaine et résultats.
         /// </summary>
@@ -135,6 +147,7 @@ namespace BelbeVo
             tapImageFavori.Tapped += this.Favorite_Tapped;
             imageFavori.GestureRecognizers.Add(tapImageFavori);
             pileFavori.Children.Add(imageFavori);
+            this.ImgFav = imageFavori;
             this.lbl_Favorite = new Label
             {
                 Text = "CLUB FAVORI",
@@ -449,7 +462,7 @@ namespace BelbeVo
             };
             this.listViewRecherche.ItemTemplate = new DataTemplate(() =>
             {
-                var layout = new BTLayoutView();
+                var layout = this.CreateHoraireCell();
                 return layout;
             });
             this.grdListeViewRecherche.Children.Add(this.listViewRecherche);

@@ -140,7 +140,7 @@ namespace BelbeVo
               if (lsJ != null && lsJ.Count > 0)
               {
                 // Sessions are shown in start-time order using horaires_debutFormat.
-                listViewRecherche.ItemsSource = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
+                listViewRecherche.ItemsSource = lsJ = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
                 listViewRecherche.ScrollTo(lsJ[0], ScrollToPosition.Start, true);
                 grdListeViewRecherche.IsVisible = true;
                 lbl_no_event.IsVisible = false;
@@ -288,7 +288,7 @@ namespace BelbeVo
             listViewRecherche.ItemsSource = null;
             if (lsJ != null && lsJ.Count > 0)
             {
-              listViewRecherche.ItemsSource = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
+              listViewRecherche.ItemsSource = lsJ = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
               listViewRecherche.ScrollTo(lsJ[0], ScrollToPosition.Start, true);
               grdListeViewRecherche.IsVisible = true;
               lbl_no_event.IsVisible = false;

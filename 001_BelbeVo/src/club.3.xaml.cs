@@ -48,11 +48,11 @@ namespace BelbeVo
                 // Line breaks in the address are flattened so the label shows it on one line. The
                 // opening hours get the same treatment below.
                 lbl_adresse.Text     = CentreSelect.filiales_adresse.Replace("\n", " ");
-                lbl_cpville.Text     = CentreSelect.filiales_cp + " - " + CentreSelect.filiales_ville;
+                lbl_cpville.Text     = CentreSelect.CPVille;
 
-                myCarousel.ItemsSource = CentreSelect.filiales_images;
+                myCarousel.ItemsSource = CentreSelect.GetPhotos;
 
-                lbl_horaires.Text    = CentreSelect.filiales_horaires.Replace("\n", " ");
+                lbl_horaires.Text    = CentreSelect.filiales_horaires_fr.Replace("\n", " ");
             }
 
             else
@@ -96,7 +96,7 @@ namespace BelbeVo
             }
         }
 
-        private async void LoadFilters(Boolean forcedownload)
+        private async Task LoadFilters(Boolean forcedownload)
         {
             try
             {
@@ -183,7 +183,7 @@ namespace BelbeVo
                 ListeCreneaux.Add(new Crenaux() { id = "", libelle = "Tous les créneaux" });
                 ListeCreneaux.Add(new Crenaux() { id = "matin", libelle = "Matin" });
                 ListeCreneaux.Add(new Crenaux() { id = "midi", libelle = "Midi" });
-                ListeCreneaux.Add(new Crenaux() { id = "apresmidi ", libelle = "Après-midi" });
+                ListeCreneaux.Add(new Crenaux() { id = "apresmidi", libelle = "Après-midi" });
                 ListeCreneaux.Add(new Crenaux() { id = "soir", libelle = "Soir" });
 
                 // The pickers are rebound only after all three lists are rebuilt. If a download
@@ -198,63 +198,6 @@ namespace BelbeVo
             }
         }
 
-        
-		private void BT_Map_Clicked(object sender, EventArgs e)
-		{
-            GRD_Map.IsVisible = true;
-            GRD_Info.IsVisible = false;
-            GRD_Plan.IsVisible = false;
-
-            titre.Source = "title.png";
-            BT_Info.Source = "title_off.png";
-            BT_Plan.Source = "title_off.png";
-            BT_Map.Source = "title_on.png";
-
-            // NumMsg selects the place name passed to the map. Any value outside 0 to 4 falls back
-            // to the same place as 0.
-            switch (NumMsg)
-            {
-                case 0:
-                    WorldPosition("D.minia");
-                    break;
-
-                case 1:
-                    WorldPosition("Botz");
-                    break;
-
-                case 2:
-                    WorldPosition("Fulles");
-                    break;
-
-                case 3:
-                    WorldPosition("Odysee");
-                    break;
-
-                case 4:
-                    WorldPosition("Quai 8A");
-                    break;
-                default:
-                    WorldPosition("D.minia");
-                    break;
-            }
-		}
-
-        public async void WorldPosition(String ville)
-        {
-            locating.IsRunning = true;
-            locating.IsEnabled = true;
-            locating.IsVisible = true;
-
-            // The spinner stays visible until the map lookup task completes.
-            Task locating_taq = myMap.worldPosition(ville);
-
-            await Task.WhenAll(locating_taq);
-
-            locating.IsRunning = false;
-            locating.IsEnabled = false;
-            locating.IsVisible = false;
-
-        }
 
         private void BindingPickers()
         {
@@ -266,7 +209,7 @@ namespace BelbeVo
             pck_typeCours.SelectedIndex = 0;
 
             pck_cours.ItemsSource = ListeCours;
-            pck_cours.ItemDisplayBinding = new Binding("libelle");
+            pck_cours.ItemDisplayBinding = new Binding("cours_translation.fr.cours_libelle");
             pck_cours.SelectedIndex = 0;
 
             pck_creneaux.ItemsSource = ListeCreneaux;

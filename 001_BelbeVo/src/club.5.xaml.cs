@@ -10,6 +10,8 @@ namespace BelbeVo
 	{
 		private sealed partial class cs
 		{
+			internal club root;
+
 			/// <summary>
 			/// Builds one list row in code, as a compiled XAML DataTemplate would; each call yields
 			/// a new ViewCell with its own name scope, so the same names can repeat across rows.

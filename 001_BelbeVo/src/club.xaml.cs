@@ -30,6 +30,7 @@ namespace BelbeVo
         public List<Cours> ListeCours;
         public List<Crenaux> ListeCreneaux;
         public List<Planning2> ListePlanning;
+        List<Planning2> npBackup;
 
         public DateTime dateActive;
 
@@ -41,6 +42,8 @@ namespace BelbeVo
            
             CentreSelect = c;
             InitializeComponent();
+            // The timetable rows are club.5's: the session's fields, its taps and its colours.
+            listViewRecherche.ItemTemplate = new DataTemplate(new cs { root = this }.LoadDataTemplate);
        
             try
             {
@@ -158,7 +161,7 @@ namespace BelbeVo
                     DownloadData();
                     // The filter runs right away, before DownloadData has finished, because that
                     // method is async void and is not awaited. This call shows whatever
-                    // ListePlanning held before. DownloadData runs the filter again once the data
+                    // ListePlanning held before. DownloadData shows today's sessions once the data
                     // arrives.
                     pck_SelectedIndexChanged(null, null);
                     displayDays(0);
@@ -238,23 +241,13 @@ namespace BelbeVo
                 Debug.WriteLine("Download CI get data");
                
             
-                // Each of the lists below is derived only from ListeHoraires, so all of them must
-                // be rebuilt after every download to stay in step.
-                ListeHoraires = await DataHelper.GetCentresHoraires(CentreSelect.filiales_id, forcedownload);
-                Debug.WriteLine("Download CI get horaires");
-
-                ListeTypeCours = DataHelper.GetCentresHorairesTypeCours(ListeHoraires);
-
+                // The filter lists (types, courses, slots) are downloaded and bound to the pickers
+                // first, each on its "all" entry; then the club's sessions are downloaded and
+                // today's are shown with the day strip.
+                await LoadFilters(forcedownload);
                 Debug.WriteLine("Download CI get types cours");
-                ListeCours = DataHelper.GetCentresHorairesCours(ListeHoraires);
-                ListeCreneaux = DataHelper.GetCentresHorairesCreneaux(ListeHoraires);
-                Debug.WriteLine("Download CI get creneaux");
-                ListePlanning = DataHelper.GetCentresHorairesPlanning2(ListeHoraires);
-
-                // The pickers are bound before the filter runs. The filter reads their
-                // SelectedItem and fails when nothing is selected.
-                BindingPickers();
-                pck_SelectedIndexChanged(null, null);
+                LoadPlanning();
+                Debug.WriteLine("Download CI get horaires");
 
                 Debug.WriteLine("**** END DOWNLOAD ***");
             }
@@ -326,29 +319,26 @@ namespace BelbeVo
             {
                 List<BelbeVo.Class.Planning2> newP = new List<Planning2>();
 
-                lbl_no_event.Text =  DataHelper.currentDayPlan.ToString("dd/MM/yyyy");
-                            
                 string keyWord="";
 
                 // The three filters run in order: type, then course, then time slot. Each later
                 // filter narrows the result of the earlier ones. A picker with no selection throws
                 // a NullReferenceException here, and the whole refresh is skipped without a
                 // message.
-                if ( ((TypeCours)pck_typeCours.SelectedItem).value!="Tous")
+                if ( ((TypeCours)pck_typeCours.SelectedItem).id!="")
                 {
                     try
                     {
-                        keyWord = ((TypeCours)pck_typeCours.SelectedItem).key;
+                        keyWord = ((TypeCours)pck_typeCours.SelectedItem).id;
                     }
                     catch (Exception)
                     {
                     }
 
 
-                    // The type filter compares type_libelle with the selected item's key, not its
-                    // value. If reading the key fails, keyWord stays empty and matches only empty
-                    // labels.
-                    List<Planning2> np = ListePlanning.FindAll(x => x.cours.type_cours.type_libelle == keyWord);
+                    // The type filter compares the course's type (agendas_type) with the selected
+                    // type's id. The "all" entry has an empty id and filters nothing.
+                    List<Planning2> np = ListePlanning.FindAll(x => x.cours.agendas_type == keyWord);
                     npBackup = np;
                     newP.AddRange(np);
                 }
@@ -358,9 +348,9 @@ namespace BelbeVo
                     newP.AddRange(ListePlanning);
                 }
 
-                if (((BelbeVo.Class.Cours)pck_cours.SelectedItem).value != "Tous")
+                if (((BelbeVo.Class.Cours)pck_cours.SelectedItem).cours_id != "")
                 {
-                    keyWord =  ((BelbeVo.Class.Cours)pck_cours.SelectedItem).key;
+                    keyWord =  ((BelbeVo.Class.Cours)pck_cours.SelectedItem).cours_translation.fr.cours_libelle;
 
                     // Course names are compared after trimming and lower-casing both sides, so "
                     // Yoga" and "yoga" match.
@@ -370,24 +360,24 @@ namespace BelbeVo
                     newP.AddRange(np);
                 }
 
-                if (((Crenaux)pck_creneaux.SelectedItem).value != "Tous")
+                if (((Crenaux)pck_creneaux.SelectedItem).id != "")
                 {
-                    keyWord = ((Crenaux)pck_creneaux.SelectedItem).key;
+                    keyWord = ((Crenaux)pck_creneaux.SelectedItem).id;
 
                     int tri = 0;
 
                     switch (keyWord)
                     {
-                        case "Matin":
+                        case "matin":
                             tri = 0;
                             break;
-                        case "Midi":
+                        case "midi":
                             tri = 1;
                             break;
-                        case "AprèsMidi":
+                        case "apresmidi":
                             tri = 2;
                             break;
-                        case "Soir":
+                        case "soir":
                             tri = 3;
                             break;
                     }
@@ -412,11 +402,9 @@ namespace BelbeVo
                     all.Add(step4);
                     all.Add(step5);
 
-                    // tri picks one bucket by index: "Matin" gives 0 (start hour below 6), "Midi"
-                    // gives 1 (6 to 11), "AprèsMidi" gives 2 (12 and 13), "Soir" gives 3 (14 to
-                    // 18). Bucket 4 (19 and later) is never chosen. An unknown key leaves tri at
-                    // 0.
-                    newP = all[tri];
+                    // tri picks the slot's bucket, after the one of the night (before 6): "matin"
+                    // gives 6 to 11, "midi" 12 and 13, "apresmidi" 14 to 18, "soir" 19 and later.
+                    newP = all[tri + 1];
 
                 }
                
@@ -559,7 +547,7 @@ namespace BelbeVo
                 return;
             Planning2 hp = ListePlanning.Find(x => x.horaires_id == HoraireID);
             if (hp == null) return;
-            await Navigation.PushModalAsync(new InfoCoursPage(hp, MainPage));
+            Row_Tapped(sender, e);
            
         }
 

@@ -141,9 +141,8 @@ namespace BelbeVo
                     listViewRecherche.ItemsSource = null;
                     if (lp != null && lp.Count > 0)
                     {
-                        listViewRecherche.ItemsSource = lp.OrderBy(x => x.horaires_debutFormat).ToList();
-                        // Scrolls to lp[0], taken from the unsorted list, which need not be the
-                        // first row shown.
+                        listViewRecherche.ItemsSource = lp = lp.OrderBy(x => x.horaires_debutFormat).ToList();
+                        // Scrolls to the first row shown.
                         listViewRecherche.ScrollTo(lp[0], ScrollToPosition.Start, true);
                         grdListeViewRecherche.IsVisible = true;
                         lbl_no_event.IsVisible = false;

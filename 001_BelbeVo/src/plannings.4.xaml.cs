@@ -2,6 +2,7 @@ using BelbeVo.Class;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -13,7 +14,7 @@ namespace BelbeVo
 		/// Downloads clubs, class types and classes in turn; a failed list only shows an alert and
 		/// the remaining lists and pickers are still built.
 		/// </summary>
-		private async void LoadData(bool forcedownload = true)
+		private async Task LoadData(bool forcedownload = true)
 		{
 			try
 			{
@@ -106,7 +107,7 @@ namespace BelbeVo
                 this.ListeCreneaux.Add(new Crenaux() { id = "", libelle = "Tous les créneaux" });
                 this.ListeCreneaux.Add(new Crenaux() { id = "matin", libelle = "Matin" });
                 this.ListeCreneaux.Add(new Crenaux() { id = "midi", libelle = "Midi" });
-                this.ListeCreneaux.Add(new Crenaux() { id = "apresmidi ", libelle = "Après-midi" });
+                this.ListeCreneaux.Add(new Crenaux() { id = "apresmidi", libelle = "Après-midi" });
                 this.ListeCreneaux.Add(new Crenaux() { id = "soir", libelle = "Soir" });
 
 				// Pickers are bound only after all four lists are built, so each one already has

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using BelbeVo.Class;
 
@@ -7,7 +8,11 @@ namespace BelbeVo
 {
     public partial class plannings : ContentPage
     {
-        async void LoadListePlanning()
+        // Today's upcoming sessions of the last server search, as text and as rows.
+        System.Collections.Generic.List<string> hoursData = new System.Collections.Generic.List<string>();
+        System.Collections.Generic.List<Planning2> hoursData2;
+
+        async Task LoadListePlanning()
         {
             ShowBusy();
             try
@@ -111,7 +116,7 @@ namespace BelbeVo
                             {
                                 // New entries are appended to hoursData, so rows from an earlier
                                 // call stay unless the collection is cleared elsewhere.
-                                hoursData.Add(item.horaires_debutFormat + " " + " " + item.nom_complet);
+                                hoursData.Add(item.horaires_debutFormat + " " + " " + item.cours.cours_translation.fr.cours_libelle);
                             }
                         });
                     }
@@ -213,7 +218,7 @@ namespace BelbeVo
 
         }
 
-        async void GetConfig()
+        async Task GetConfig()
         {
             try
             {

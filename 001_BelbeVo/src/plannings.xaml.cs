@@ -63,38 +63,19 @@ namespace BelbeVo
 
                 this.ShowBusy();
 
-                // Plannings are requested for a window from 7 days back to 30 days ahead of now.
-                // Day taps outside that window find no rows.
-                DateTime from = DateTime.Now.AddDays(-7);
-                DateTime to = DateTime.Now.AddDays(30);
-
-                // OfflineMode is only ever set to true here and never reset on this page. Once the
-                // network is seen as absent, the flag stays on even if the connection returns.
-                if (!AppInformations.OfflineMode)
-                    AppInformations.OfflineMode = Connectivity.NetworkAccess == NetworkAccess.None;
-
-                // The five downloads run at the same time and WhenAll waits for all of them. If
-                // any fails, the catch skips the favourite check, but UpdateUI still runs in
-                // finally.
-                var ts = new List<Task>() {
-                    BelbeVoServices.GetCentres(forcedownload),
-                    BelbeVoServices.GetTypeCours(forcedownload),
-                    BelbeVoServices.GetCours(forcedownload),
-                    BelbeVoServices.GetCreneaux(forcedownload),
-                    BelbeVoServices.GetPlannings(forcedownload, from, to)
-                };
-
-                await Task.WhenAll(ts);
+                // config.xml is read first, so LoadData finds the favourite club: it fills the
+                // lists and pickers (clubs, types, courses, slots) and searches the favourite's
+                // sessions. If anything fails, the catch skips the favourite check, but the busy
+                // indicator is still hidden in finally.
+                await this.GetConfig();
+                await this.LoadData(forcedownload);
 
                 if (conf != null)
-                    if (conf.ClubFavorie != null)
+                    if (conf.IdClubFav != null)
                     {
-                        if (conf.ClubFavorie.filiales_id != null)
+                        if (conf.IdClubFav != "")
                         {
-                            // This lookup needs ListeCentres to be filled by the time WhenAll
-                            // returns. If it is null, the exception is swallowed and the favourite
-                            // icon stays unset.
-                            var cur = ListeCentres.Find(x => x.filiales_id == conf.ClubFavorie.filiales_id);
+                            var cur = ListeCentres.Find(x => x.filiales_id == conf.IdClubFav);
                             if (cur != null)
                             {
                                 this.ClubFav = true;
@@ -117,9 +98,7 @@ namespace BelbeVo
             }
             finally
             {
-                // UpdateUI runs in finally so the page is refreshed whether the download succeeds
-                // or fails.
-                this.UpdateUI();
+                this.HideBusy();
 
 
             }
@@ -178,6 +157,16 @@ namespace BelbeVo
             catch
             {
 
+            }
+        }
+
+        private void pck_club_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            // A club chosen in the picker is offered as favourite, then its sessions are searched.
+            if (this.pck_club.SelectedIndex > -1)
+            {
+                this.LoadConfig();
+                this.pck_SelectedIndexChanged(sender, e);
             }
         }
 
@@ -243,12 +232,13 @@ namespace BelbeVo
         {
             try
             {
-
-                if (!string.IsNullOrEmpty(AppInformations.UserEmail))
+                // The signed-in member is the e-mail that the account pages keep in config.xml.
+                await this.GetConfig();
+                if (!string.IsNullOrEmpty(conf?.Mail))
                 {
-
+                    Application.Current.Properties.TryGetValue("UrlPhoto", out object UrlPhoto);
                     string myChoice = "";
-                    if (string.IsNullOrEmpty(AppInformations.UrlPhoto))
+                    if (string.IsNullOrEmpty(UrlPhoto as string))
                     {
                         // The action sheet returns the button text, and the branches below match
                         // those exact strings. Renaming a button means changing both places.
@@ -262,9 +252,9 @@ namespace BelbeVo
                     }
                     if (myChoice == "Prendre une photo")
                     {
-                        CameraPage cp = new CameraPage
+                        CameraPage1 cp = new CameraPage1
                         {
-                            ConfigCamera = this.conf
+                            MainPage = this.MainPage
                         };
 
                         cp.OnPhotoResult += this.CameraPage_OnPhotoResult;
@@ -297,16 +287,13 @@ namespace BelbeVo
                         {
                             if (res != null)
                             {
-                                ImgProfilAccount.Source = ImageSource.FromFile(file.FullPath);
+                                BTCpt.Source = ImageSource.FromFile(file.FullPath);
 
 
                                 if (!String.IsNullOrEmpty(file.FullPath))
                                 {
-                                    AppInformations.UrlPhoto = file.FullPath;
-
-                                    // The local file path is saved in both AppInformations and
-                                    // Application properties, so it survives restarts.
-                                    // SavePropertiesAsync is not awaited.
+                                    // The local file path is saved in the Application properties,
+                                    // so it survives restarts. SavePropertiesAsync is not awaited.
                                     Application.Current.Properties ["UrlPhoto"] = file.FullPath;
                                     Application.Current.SavePropertiesAsync();
                                 }
@@ -335,9 +322,9 @@ namespace BelbeVo
                     {
                         try
                         {
-                            if (!string.IsNullOrEmpty(AppInformations.UrlPhoto))
+                            if (!string.IsNullOrEmpty(UrlPhoto as string))
                             {
-                                var fl = AppInformations.UrlPhoto;
+                                var fl = (string)UrlPhoto;
 
                                
 
@@ -346,14 +333,13 @@ namespace BelbeVo
                                 var res = await Task.Run(() =>
                                BelbeVo.BelbeVoServices.Delete(fl)
                                );
-                                AppInformations.UrlPhoto = "";
 
                                Application.Current.Properties["UrlPhoto"] = "";
                                Application.Current.SavePropertiesAsync();
 
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
-                                    ImgProfilAccount.Source = ImageSource.FromFile("profil.png");
+                                    BTCpt.Source = ImageSource.FromFile("profil.png");
                                     this.DisplayAlert("Supprimer", "Supression réussie", "OK");
 
                                  });
@@ -412,6 +398,8 @@ namespace BelbeVo
             try
             {
                 this.ShowBusy();
+                // The server gives the sessions of the chosen club, type, course and slot.
+                await this.LoadListePlanning();
 
                 var x = this.pck_club.SelectedIndex;
                 var y = this.pck_typeCours.SelectedIndex;
@@ -433,48 +421,36 @@ namespace BelbeVo
                     }
                 }
 
-                // The club filter always runs first. With no club selected club_id stays "", so
-                // only plannings with an empty filiales_id match, and the usual result is an empty
-                // list.
-                var flPlanning = this.ListePlanning.Where(v => v.filiales_id == club_id).ToList();
+                // The club filter always runs first. With no club or "Tous les clubs" selected
+                // club_id stays "", and every club's sessions are kept.
+                var flPlanning = this.ListePlanning.Where(v => club_id == "" || v.filiales_id == club_id).ToList();
 
                 if (flPlanning == null)
                 {
                     return;
                 }
-                // On an empty result the method returns before the UI block runs. The list and the
-                // "no event" label keep whatever they showed before; only the finally block hides
-                // the busy indicator.
-                if (flPlanning.Count <= 0)
-                {
-                    return;
-
-                }
-
                 if (y > -1)
                 {
                     var typeCoursSelect = this.ListeTypeCours [y];
-                    if (typeCoursSelect != null)
+                    if (typeCoursSelect != null && typeCoursSelect.id != "")
                     {
-                        typeCours_id = typeCoursSelect.type_cours_id;
+                        typeCours_id = typeCoursSelect.id;
 
                         // Each later filter narrows the previous result, so type, class and slot
-                        // combine with AND. A picker at index -1 adds no condition.
-                        flPlanning = flPlanning.Where(v => v.cours.type_cours_id == typeCours_id).ToList();
+                        // combine with AND. A picker at index -1 or on its "all" entry adds no
+                        // condition. A course's type is its agendas_type.
+                        flPlanning = flPlanning.Where(v => v.cours.agendas_type == typeCours_id).ToList();
                     }
                 }
                 if (z > -1)
                 {
                     var CoursSelect = this.ListeCours [z];
-                    if (CoursSelect != null)
+                    if (CoursSelect != null && CoursSelect.cours_id != "")
                     {
                         cours_id = CoursSelect.cours_id;
 
-                        // The class picker's cours_id is matched against horaires_cours_id, and
-                        // the slot's creneaux_id against horaires_creneaux_id, not against fields
-                        // named cours_id.
                         flPlanning =
-                            flPlanning.Where(v => v.horaires_cours_id == cours_id).ToList();
+                            flPlanning.Where(v => v.cours_id == cours_id).ToList();
                     }
 
 
@@ -485,10 +461,8 @@ namespace BelbeVo
                     var CreneauSelect = this.ListeCreneaux [w];
                     if (CreneauSelect != null)
                     {
-                        creneau_id = CreneauSelect.creneaux_id;
-
-                        flPlanning =
-                            flPlanning.Where(v => v.horaires_creneaux_id == creneau_id).ToList();
+                        // A session holds no slot: the server has kept only the slot's sessions.
+                        creneau_id = CreneauSelect.id;
                     }
 
 
@@ -502,10 +476,8 @@ namespace BelbeVo
                     if (flPlanning.Count > 0)
                     {
 
-                        // The list is sorted by horaires_debutFormat, but ScrollTo gets
-                        // flPlanning[0] from the unsorted list, which may not be the first row
-                        // shown.
-                        this.listViewRecherche.ItemsSource = flPlanning.OrderBy(p => p.horaires_debutFormat).ToList();
+                        // The list is sorted by horaires_debutFormat and scrolled to its first row.
+                        this.listViewRecherche.ItemsSource = flPlanning = flPlanning.OrderBy(p => p.horaires_debutFormat).ToList();
 
                         this.listViewRecherche.ScrollTo(flPlanning [0], ScrollToPosition.Start, true);
 
@@ -694,29 +666,28 @@ namespace BelbeVo
 
                         string isFavorite = "false";
 
-                        if (!string.IsNullOrEmpty(AppInformations.UserEmail))
+                        await this.GetConfig();
+                        if (!string.IsNullOrEmpty(conf?.Mail))
                         {
                             // The favourite lookup is only made for a signed-in user. Otherwise
                             // the detail page opens with "false".
-                            var favorite = await BelbeVoServices.SendGetFavoriteCour(AppInformations.UserEmail, h.cours_id);
+                            var favorite = await BelbeVoServices.SendGetFavoriteCour(conf.Mail, h.cours_id);
 
                             if (favorite != null)
                             {
                                 isFavorite = favorite.response;
                             }
                         }
-                        var detailPlanning = new detailPlanning
+                        var detailPlanning = new ClubcoursDetail(h.cours_id, centre.filiales_nom, h.horaires_debutFormat, h, centre.filiales_adresse)
                         {
-                            coursFavorie = isFavorite,
-                            CommandWith = "7",
-                            planning = h,
-                            centre = centre
+                            MainPage = this.MainPage,
+                            planningsPage = this
                         };
 
 
-                        // PushAsync is not awaited, so finally hides the busy indicator while the
-                        // push is still running.
-                        this.Navigation.PushAsync(detailPlanning);
+                        // PushModalAsync is not awaited, so finally hides the busy indicator while
+                        // the push is still running.
+                        this.Navigation.PushModalAsync(detailPlanning);
 
 
 
@@ -775,13 +746,14 @@ namespace BelbeVo
             {
                 this.ShowBusy();
 
-                if (!string.IsNullOrEmpty(AppInformations.UserEmail))
+                await this.GetConfig();
+                if (!string.IsNullOrEmpty(conf?.Mail))
                 {
                     // When ClubFav is true, a tap removes the favourite by sending an empty club
                     // id. The flag and icon are cleared without checking the response.
                     if (this.ClubFav)
                     {
-                        var json = await BelbeVoServices.SendUpdateFavorite("", AppInformations.UserEmail);
+                        var json = await BelbeVoServices.SendUpdateFavorite("", conf.Mail);
 
 
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
@@ -799,7 +771,7 @@ namespace BelbeVo
                             var centreSelect = ListeCentres [this.pck_club.SelectedIndex];
                             if (centreSelect != null)
                             {
-                                var result = await BelbeVoServices.SendUpdateFavorite(centreSelect.filiales_id, AppInformations.UserEmail);
+                                var result = await BelbeVoServices.SendUpdateFavorite(centreSelect.filiales_id, conf.Mail);
 
                                 if (result != null)
                                 {
@@ -874,8 +846,9 @@ namespace BelbeVo
                     this.grd_EnteteFilter.IsVisible = true;// agrandie entete
                     this.grd_club.IsVisible = true;//afficher club
                     this.grd_Days.IsVisible = true; // afficher jour
-                    this.lbl_no_event.IsVisible = true;
-                    this.grdListeViewRecherche.IsVisible = true;
+                    // "Aucun résultat" sits in the list's row: shown only when there is no row.
+                    this.grdListeViewRecherche.IsVisible = this.listViewRecherche.ItemsSource != null;
+                    this.lbl_no_event.IsVisible = !this.grdListeViewRecherche.IsVisible;
                 }
                 else
                 {
@@ -1021,7 +994,7 @@ namespace BelbeVo
                                     if (lsJ != null && lsJ.Count > 0)
                                     {
 
-                                        this.listViewRecherche.ItemsSource = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
+                                        this.listViewRecherche.ItemsSource = lsJ = lsJ.OrderBy(x => x.horaires_debutFormat).ToList();
 
                                         this.listViewRecherche.ScrollTo(lsJ [0], ScrollToPosition.Start, true);
                                         this.grdListeViewRecherche.IsVisible = true;
