@@ -267,6 +267,9 @@ namespace BelbeVo
                                 // having set conf first. A toggle that fires before then throws,
                                 // and the catch below swallows it.
                                 notiftmp = conf.Notifications.ToList();
+                                // The list's binding sets a saved club's switch on when it is shown:
+                                // nothing changes, so nothing is saved or subscribed again.
+                                if (tEntry.On == notiftmp.Contains(selectedItem.filiales_id)) return;
                                 
                                 if(tEntry.On)
                                 {

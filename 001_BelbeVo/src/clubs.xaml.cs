@@ -179,8 +179,8 @@ namespace BelbeVo
           try
           {
 
-            // A new Map is created and added on every switch to the map view, so repeated taps
-            // stack maps and pin sets in the grid.
+            // The map is built again on every switch to the map view, in place of the previous one.
+            GRD_Map.Children.Clear();
             map = new Xamarin.Forms.Maps.Map { VerticalOptions = LayoutOptions.FillAndExpand };
             GRD_Map.Children.Add(map);
 
