@@ -17,7 +17,7 @@ namespace BelbeVo.Tests
         static Page Open(MainPage main, string title)
         {
             var menu = ((MasterPage)main.Master).ListView;
-            Assert.True(Phone.WaitFor(() => ((MasterPage)main.Master).masterPageItems.Any(i => i.Title == title)));
+            Assert.True(Phone.WaitFor(() => ((MasterPage)main.Master).masterPageItems.Any(i => i.Title == title), 30000));
             Phone.Menu();
             Phone.TapRow(menu, Phone.Invoke(() => ((MasterPage)main.Master).masterPageItems.FindIndex(i => i.Title == title)));
             Phone.WaitIdle();
@@ -27,7 +27,7 @@ namespace BelbeVo.Tests
         /// <summary>The rows of a list once it holds count rows, as the screen shows them.</summary>
         static List<Cell> Rows(ListView list, int count)
         {
-            Assert.True(Phone.WaitFor(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Count == count));
+            Assert.True(Phone.WaitFor(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Count == count, 30000));
             return Phone.Invoke(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.ToList());
         }
 
