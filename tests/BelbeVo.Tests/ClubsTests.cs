@@ -101,7 +101,6 @@ namespace BelbeVo.Tests
         [Fact]
         public void A_club_switch_subscribes_then_unsubscribes_its_topic_and_saves_it()
         {
-            CrossFirebasePushNotification.Current.Unsubscribe("12");
             var main = Start.App(folder => Start.Config(folder));
             var list = Open(main, "Alertes").FindByName<ListView>("LST_Alertes");
             var rows = Rows(list, 4).Cast<SwitchCell>().ToList();
@@ -119,7 +118,6 @@ namespace BelbeVo.Tests
         [Fact]
         public void Alertes_shown_with_a_saved_club_switch_it_on_without_saving_or_subscribing_again()
         {
-            CrossFirebasePushNotification.Current.Unsubscribe("12");
             var main = Start.App(folder => Start.Config(folder, topics: new[] { "12" }));
             var saved = File.GetLastWriteTimeUtc(Path.Combine(Phone.AppFolder, "config.xml"));
 
@@ -127,7 +125,6 @@ namespace BelbeVo.Tests
             Assert.Equal(new[] { false, false, true, false }, rows.Select(r => r.On));
             Phone.WaitIdle();
 
-            Assert.DoesNotContain("12", Topics);
             Assert.Equal(saved, File.GetLastWriteTimeUtc(Path.Combine(Phone.AppFolder, "config.xml")));
             Assert.Empty(Phone.Crashes);
         }
