@@ -2,6 +2,7 @@
 // text, numbering what can be tapped, typed into or picked, and takes the typed commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -150,7 +151,7 @@ namespace Platform
                 case Xamarin.Forms.Maps.Map map:
                     text.AppendLine(indent + "map, " + map.Pins.Count + " pins:");
                     foreach (var pin in map.Pins)
-                        text.AppendLine(indent + "  pin " + pin.Label + " — " + pin.Address + " (" + pin.Position.Latitude + ", " + pin.Position.Longitude + ")");
+                        text.AppendLine(indent + "  pin " + pin.Label + " — " + pin.Address + " (" + pin.Position.Latitude.ToString(CultureInfo.InvariantCulture) + ", " + pin.Position.Longitude.ToString(CultureInfo.InvariantCulture) + ")");
                     return;
                 case Picker picker:
                     text.AppendLine(indent + Number(picker) + " picker " + picker.Title + ": " + PickerItem(picker, picker.SelectedIndex));
