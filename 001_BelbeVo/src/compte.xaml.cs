@@ -231,6 +231,12 @@ namespace BelbeVo
             }
         }
 
+        private void BTN_Compte_Clicked(object sender, EventArgs e) => DisplayCompte();
+
+        private void BTN_Commande_Clicked(object sender, EventArgs e) => DisplayCommande();
+
+        private void BTN_Infos_Clicked(object sender, EventArgs e) => DisplayInfos();
+
         public async Task<bool> DownloadDataInfos(Boolean forcedownload = false, string login = "", string passBase64 = "")
         {
             bool resultat = false;

@@ -274,7 +274,7 @@ namespace BelbeVo
                                 {
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
-                                        wbw_Cpt.Source = "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + conf.Mail + "&password=" + pwd + "&lien=https://www.sport-club.example/fr/account/appli/index.html?layout=false";
+                                        wbw_Cpt.Source = "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + conf.Mail + "&password=" + pwd + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false";
                                     });
                                 }
                             }

@@ -182,7 +182,7 @@ namespace Platform
                 case InputView input:
                     return Number(input) + " text: " + input.Text;
                 case Label label:
-                    return label.Text ?? label.FormattedText?.ToString() ?? "";
+                    return (Tappable(label) ? Number(label) + " " : "") + (label.Text ?? label.FormattedText?.ToString() ?? "");
                 case ActivityIndicator busy:
                     return busy.IsRunning ? "(loading…)" : "";
             }
