@@ -526,6 +526,7 @@ namespace BelbeVo
                 MyTapGesture.CommandParameter = valeur.id;
                 MyTapGesture.Tapped += TapGestureRecognizer_ItemSelect;
                 grd_principal.GestureRecognizers.Add(MyTapGesture);
+                this.slt_List.Children.Remove(img);
                 this.slt_List.Children.Add(grd_principal);
 
                 // Advancing here keeps the failed item from being retried, so the chain never

@@ -104,8 +104,8 @@ namespace BelbeVo
 				ShowBusy();
 
                 // The category buttons stay disabled until a card handler finishes the list, so a
-                // second category cannot start its own chain on the shared index; if the download
-                // fails or the list is empty no handler runs and they remain disabled.
+                // second category cannot start its own chain on the shared index; a failed download
+                // gives them back in finally, an empty list in ForeachImage.
                 BT_Ent.IsEnabled = false;
                 BT_Nut.IsEnabled = false;
                 BT_Bien.IsEnabled = false;
@@ -147,7 +147,7 @@ namespace BelbeVo
 					}
 					else
 					{
-						await DisplayAlert("Oups !", "Erreur de récupération des données  des données des conseils, veuillez vérifier la connexion et redémarrer l'application", "J'ai compris");
+						await DisplayAlert("Oups !", "Erreur de récupération des données des conseils, veuillez vérifier la connexion et redémarrer l'application", "J'ai compris");
 					}
 				}
 				else
@@ -161,6 +161,12 @@ namespace BelbeVo
 			finally
 			{
 				HideBusy();
+				if (!busyImg.IsRunning)
+				{
+					BT_Ent.IsEnabled = true;
+					BT_Nut.IsEnabled = true;
+					BT_Bien.IsEnabled = true;
+				}
 			}
 		}
 
@@ -322,8 +328,9 @@ namespace BelbeVo
                         slt_List2.IsVisible = false;
                         slt_List3.IsVisible = false;
 
-                        // Cards are added to the category's list each time it is shown, without
-                        // clearing the ones already there.
+                        // The category's list is emptied and its cards built again each time it
+                        // is shown.
+                        slt_List1.Children.Clear();
                         ForeachImage(true, 1);
                         break;
                     case 2:
@@ -332,6 +339,7 @@ namespace BelbeVo
                         slt_List2.IsVisible = true;
                         slt_List3.IsVisible = false;
 
+                        slt_List2.Children.Clear();
                         ForeachImage(true, 2);
                         break;
                     case 3:
@@ -340,6 +348,7 @@ namespace BelbeVo
                         slt_List2.IsVisible = false;
                         slt_List3.IsVisible = true;
 
+                        slt_List3.Children.Clear();
                         ForeachImage(true, 3);
                         break;
                 }
@@ -376,6 +385,11 @@ namespace BelbeVo
             {
                 if (firstime)
                 {
+                    // The card handlers put the cards in CT's list; the tabs wait for the last card.
+                    CT = conseilType;
+                    BT_Ent.IsEnabled = false;
+                    BT_Nut.IsEnabled = false;
+                    BT_Bien.IsEnabled = false;
                     currentindex = 0;
                     busyImg.IsVisible = true;
                     busyImg.IsRunning = true;
@@ -392,6 +406,11 @@ namespace BelbeVo
                             lbl_no_conseil.IsVisible = true;
                             lbl_no_conseil.Text = "Aucun conseil.";
                             GRD_List.IsVisible = false;
+                            busyImg.IsVisible = false;
+                            busyImg.IsRunning = false;
+                            BT_Ent.IsEnabled = true;
+                            BT_Nut.IsEnabled = true;
+                            BT_Bien.IsEnabled = true;
                             return;
 
                         }
@@ -439,7 +458,7 @@ namespace BelbeVo
                 img.HorizontalOptions = LayoutOptions.FillAndExpand;
 
                 //put it in the current list
-                switch (CT)
+                switch (conseilType)
                 {
                     case 1:
                         slt_List1.Children.Add(img);
@@ -539,6 +558,7 @@ namespace BelbeVo
                 g.GestureRecognizers.Add(textTapRecognizer);
 
 
+                (img.Parent as StackLayout)?.Children.Remove(img);
                 switch (CT)
                 {
                     case 1:
@@ -555,10 +575,8 @@ namespace BelbeVo
 
                 currentindex++;
 
-                // Compares against Count - 1 after the increment, so the spinner hides and the
-                // category buttons come back when the second-to-last card is added, one step
-                // before the chain ends; with one item it hides after that single card.
-                if (currentindex >= dataEvent.Count - 1)
+                // Once the last card is added, the spinner hides and the category buttons come back.
+                if (currentindex >= dataEvent.Count)
                 {
                     busyImg.IsVisible = false;
                     busyImg.IsRunning = false;
@@ -670,7 +688,7 @@ namespace BelbeVo
 
                 currentindex++;
 
-                if (currentindex >= dataEvent.Count - 1)
+                if (currentindex >= dataEvent.Count)
                 {
                     busyImg.IsVisible = false;
                     busyImg.IsRunning = false;

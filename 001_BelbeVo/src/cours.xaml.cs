@@ -474,11 +474,12 @@ namespace BelbeVo
                 TapGestureRecognizerEvento.Tapped += TapGestureRecognizer_ItemSelect;
                 GRD_List2.GestureRecognizers.Add(TapGestureRecognizerEvento);
 
+                slt_List.Children.Remove(img);
                 slt_List.Children.Add(GRD_List2);
 
                 currentindex++;
 
-                if (currentindex == LstCours.Count - 1)
+                if (currentindex >= LstCours.Count)
                 {
                     busyImg.IsVisible = false;
                     busyImg.IsRunning = false;
@@ -559,11 +560,11 @@ namespace BelbeVo
 
                 currentindex++;
 
-                if (currentindex == LstCours.Count - 1)
+                if (currentindex >= LstCours.Count)
                 {
-                    busyImg.IsVisible = false;                    
+                    busyImg.IsVisible = false;
+                    busyImg.IsRunning = false;
                 }
-                busyImg.IsRunning = false;
                 ForeachImage(false);
             });
         }

@@ -45,6 +45,7 @@ namespace BelbeVo
                 };
 
                 img.Success += Img_Success;
+                img.Error += Img_Error;
                 slt_img.Children.Add(img);
 
                 HtmlWebViewSource html = new HtmlWebViewSource
@@ -112,6 +113,18 @@ namespace BelbeVo
                 busyImg.IsRunning = false;
             });
 
+        }
+
+        /// <summary>
+        /// A picture that fails leaves the page without one; the spinner stops.
+        /// </summary>
+        private void Img_Error(object sender, FFImageLoading.Forms.CachedImageEvents.ErrorEventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                busyImg.IsVisible = false;
+                busyImg.IsRunning = false;
+            });
         }
 
         void TapGestureRecognizer_Tapped_Title(object sender, EventArgs e)

@@ -493,9 +493,10 @@ namespace BelbeVo
 
 
 
+                slt_List.Children.Remove(img);
                 slt_List.Children.Add(grd);
                 currentindex++;
-                if (currentindex == dataEvent.Count - 1)
+                if (currentindex >= dataEvent.Count)
                 {
                     busyImg.IsVisible = false;
                     busyImg.IsRunning = false;
@@ -587,11 +588,11 @@ namespace BelbeVo
 
             slt_List.Children.Add(grd);
                 currentindex++;
-                if (currentindex == dataEvent.Count-1)
+                if (currentindex >= dataEvent.Count)
                 {
                     busyImg.IsVisible = false;
+                    busyImg.IsRunning = false;
                 }
-                busyImg.IsRunning = false;
 
                 ForeachImage(false);
 
@@ -644,7 +645,7 @@ namespace BelbeVo
                             {
                                 if (dataEvent == null||dataEvent.Count==0)
                                 {
-                                    lbl_no_event.Text = "Aucune évènement.";
+                                    lbl_no_event.Text = "Aucun évènement.";
                                     return;
                                 }
                                 else
@@ -677,10 +678,10 @@ namespace BelbeVo
                             });
                         }
                         else
-                            lbl_no_event.Text = "Aucune évènement.";
+                            lbl_no_event.Text = "Aucun évènement.";
                     }
                     else
-                        lbl_no_event.Text = "Aucune évènement.";
+                        lbl_no_event.Text = "Aucun évènement.";
 
 
                 }
