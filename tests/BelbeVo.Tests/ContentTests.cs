@@ -139,6 +139,9 @@ namespace BelbeVo.Tests
         public void A_notification_opens_the_news_item_or_the_event_it_names()
         {
             var main = Start.App(folder => Start.Config(folder));
+            var events = main.evenementsPage.FindByName<StackLayout>("slt_List");
+            Cards(main.actualitePage.FindByName<StackLayout>("slt_List"), 4);
+            Cards(events, 3);
 
             Phone.Invoke(() => CrossFirebasePushNotification.Current.OpenNotification(new Dictionary<string, object> { { "id", "102" } }));
             Assert.True(Phone.WaitFor(() => Phone.TopPage is actualiteDetail));
@@ -150,7 +153,7 @@ namespace BelbeVo.Tests
             Assert.True(Phone.WaitFor(() => Phone.TopPage is evenementDetail));
             Assert.Equal("Zumba party", Phone.TopPage.FindByName<Label>("lbl_cours_libelle").Text);
             Close(Phone.TopPage, main.evenementsPage);
-            Assert.Equal(3, Cards(main.evenementsPage.FindByName<StackLayout>("slt_List"), 3).Length);
+            Cards(events, 3);
             Assert.Empty(Phone.Crashes);
         }
 
