@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -143,7 +144,7 @@ namespace Platform
                     text.AppendLine(indent + "web view: " + (shownUrls.TryGetValue(web, out var url) ? url : "(blank)"));
                     if (web.Source is HtmlWebViewSource html)
                     {
-                        text.AppendLine(indent + "  " + Regex.Replace(Regex.Replace(html.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim());
+                        text.AppendLine(indent + "  " + WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html.Html ?? "", "<[^>]*>", " "), @"\s+", " ").Trim()));
                         foreach (Match link in Regex.Matches(html.Html ?? "", "<a[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>"))
                             text.AppendLine(indent + "  " + Number((Action)(() => Navigate(web, link.Groups[1].Value))) + " link " + link.Groups[2].Value);
                     }
