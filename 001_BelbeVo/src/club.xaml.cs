@@ -180,8 +180,9 @@ namespace BelbeVo
 
                     try
                     {
-                        // A new Map is added on every tap of the map tab, so repeated taps stack
-                        // maps in GRD_Map.
+                        // The map, with the club's pin, is made on the first tap of the map tab only.
+                        if (map != null)
+                            return;
                         map = new Map
                         {
                             VerticalOptions = LayoutOptions.FillAndExpand

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using FFImageLoading.Forms;
 using Xamarin.Essentials;
 using CarouselView.FormsPlugin.Abstractions;
@@ -16,6 +17,9 @@ namespace BelbeVo
         private ViewCell CreateHoraireCell()
         {
             var cell = new ViewCell();
+            // The cell is the name scope of its labels, so Cell_OnAppearing finds them by name.
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(cell, nameScope);
             // Cell_OnAppearing runs each time the cell comes into view, which may happen
             // repeatedly for the same cell while scrolling.
             cell.Appearing += Cell_OnAppearing;
@@ -70,11 +74,13 @@ namespace BelbeVo
             // just stays empty.
             lbl_cours.SetBinding(Label.TextProperty, "cours.cours_translation.fr.cours_libelle");
             lbl_cours.GestureRecognizers.Add(CreateHoraireTap(lbl_Cours_Clicked));
+            ((INameScope)nameScope).RegisterName("lbl_cours", lbl_cours);
             stackCours.Children.Add(lbl_cours);
 
             var lbl_prof = new Label { StyleId = "lbl_prof", FontSize = 10, VerticalOptions = LayoutOptions.Fill };
             lbl_prof.SetBinding(Label.TextProperty, "horaires_prof");
             lbl_prof.GestureRecognizers.Add(CreateHoraireTap(lbl_Cours_Clicked));
+            ((INameScope)nameScope).RegisterName("lbl_prof", lbl_prof);
             stackCours.Children.Add(lbl_prof);
 
             gridCours.Children.Add(stackCours);
