@@ -2,6 +2,7 @@
 // text, numbering what can be tapped, typed into or picked, and takes the typed commands.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -150,12 +151,18 @@ namespace Platform
                 case Xamarin.Forms.Maps.Map map:
                     text.AppendLine(indent + "map, " + map.Pins.Count + " pins:");
                     foreach (var pin in map.Pins)
-                        text.AppendLine(indent + "  pin " + pin.Label + " — " + pin.Address + " (" + pin.Position.Latitude + ", " + pin.Position.Longitude + ")");
+                        text.AppendLine(indent + "  pin " + pin.Label + " — " + pin.Address + " (" + pin.Position.Latitude.ToString(CultureInfo.InvariantCulture) + ", " + pin.Position.Longitude.ToString(CultureInfo.InvariantCulture) + ")");
                     return;
                 case Picker picker:
                     text.AppendLine(indent + Number(picker) + " picker " + picker.Title + ": " + PickerItem(picker, picker.SelectedIndex));
                     text.AppendLine(indent + "    " + string.Join("  ", Enumerable.Range(0, picker.Items.Count).Select(i => i + ":" + PickerItem(picker, i))));
                     return;
+            }
+            if (e is Image picture && picture.Source is StreamImageSource stream && !Tappable(e))
+            {
+                using (var bytes = stream.Stream(System.Threading.CancellationToken.None).Result)
+                    text.AppendLine(indent + "picture (" + bytes.Length + " bytes)");
+                return;
             }
             if (Tappable(e) || e is Label || e is InputView || e is ActivityIndicator)
             {
@@ -182,7 +189,7 @@ namespace Platform
                 case InputView input:
                     return Number(input) + " text: " + input.Text;
                 case Label label:
-                    return label.Text ?? label.FormattedText?.ToString() ?? "";
+                    return (Tappable(label) ? Number(label) + " " : "") + (label.Text ?? label.FormattedText?.ToString() ?? "");
                 case ActivityIndicator busy:
                     return busy.IsRunning ? "(loading…)" : "";
             }
