@@ -13,6 +13,10 @@ namespace BelbeVo
         public MainPage MainPage;
         public club clubPage;
         public plannings planningsPage;
+        /// <summary>
+        /// "true" when the signed-in member has the course among their favourites.
+        /// </summary>
+        public string coursFavorie = "false";
 
         public Cours cours;
         public Planning2 P;

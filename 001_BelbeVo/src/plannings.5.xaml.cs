@@ -193,15 +193,14 @@ namespace BelbeVo
                                 conf = DataHelper.DeserializeToConfig(str);
                             }
                         }
-                        // The favourite prompt appears at most once per page instance. ClubFav is
-                        // set whatever the answer is, and there is no prompt when the selected
-                        // club is already the favourite or no config exists.
+                        // There is no prompt when the selected club is already the favourite
+                        // (ClubFav, set once it is answered yes) or no config exists.
                         if (conf != null && conf.IdClubFav != entity.filiales_id && !ClubFav)
                         {
                             bool reponse = await DisplayAlert("Question?", "voulez-vous mettre ce club en favori?", "Oui", "Non");
-                            ClubFav = true;
                             if (reponse)
                             {
+                                ClubFav = true;
                                 conf.IdClubFav = entity.filiales_id;
                                 string data = DataHelper.SerializeConfig(conf);
                                 // The whole config is written back with only IdClubFav changed.

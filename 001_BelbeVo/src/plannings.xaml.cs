@@ -680,6 +680,7 @@ namespace BelbeVo
                         }
                         var detailPlanning = new ClubcoursDetail(h.cours_id, centre.filiales_nom, h.horaires_debutFormat, h, centre.filiales_adresse)
                         {
+                            coursFavorie = isFavorite,
                             MainPage = this.MainPage,
                             planningsPage = this
                         };

@@ -14,6 +14,7 @@ namespace BelbeVo.Tests
     public class TimetableTests
     {
         static readonly DateTime Tomorrow = DateTime.Today.AddDays(1);
+        const string Member = "camille.martin@belbevo.example", Password = "QmVsYmU+dm8/";
 
         /// <summary>Opens the side menu's entry with this title; returns the page then on top.</summary>
         static Page Open(MainPage main, string title)
@@ -258,6 +259,78 @@ namespace BelbeVo.Tests
                     Assert.True(Phone.WaitFor(() => Shown(shown).Count > 0 && Shown(shown).All(p => p.horaires_debut_DateTime.Hour >= bucket.Value.from && p.horaires_debut_DateTime.Hour <= bucket.Value.to)), bucket.Key);
                 }
             }
+            Assert.Empty(Phone.Crashes);
+        }
+
+        [Fact]
+        public void Signed_in_the_favourite_header_makes_the_chosen_club_the_favourite_then_removes_it()
+        {
+            var main = Start.App(folder => Start.Config(folder, Member, Password));
+            var page = Assert.IsType<plannings>(Open(main, "Plannings"));
+            var clubs = El<Picker>(page, "pck_club");
+            Assert.True(Phone.WaitFor(() => clubs.Items.Count == 5));
+            Phone.QueueAnswer("Non");
+            Phone.Pick(clubs, clubs.Items.IndexOf("BELBEVO Nice"));
+            Assert.True(Phone.WaitFor(() => Shown(El<ListView>(page, "listViewRecherche")).Count > 0));
+            var icon = El<Image>(page, "ImgFav");
+
+            Phone.Tap(El<Label>(page, "lbl_Favorite"));
+            Assert.True(Phone.WaitFor(() => ((FileImageSource)icon.Source).File == "fav_myclub.png"));
+            Phone.Tap(El<Label>(page, "lbl_Favorite"));
+            Assert.True(Phone.WaitFor(() => ((FileImageSource)icon.Source).File == "fav_clear.png"));
+            Assert.Empty(Phone.Crashes);
+        }
+
+        [Fact]
+        public void A_session_detail_opens_with_the_members_favourite_course_state()
+        {
+            var main = Start.App(folder => Start.Config(folder, Member, Password, idClubFav: "12"));
+            var page = Open(main, "Plannings");
+            var list = El<ListView>(page, "listViewRecherche");
+            Assert.True(Phone.WaitFor(() => Shown(list).Count > 0 && MainPage.DataCours != null));
+            var rows = Rows(list);
+            foreach (var (course, favourite) in new[] { ("Yoga", "true"), ("Body Pump", "false") })
+            {
+                Phone.Tap(rows.First(r => ((Planning2)r.BindingContext).cours.cours_translation.fr.cours_libelle == course).View.FindByName<Label>("lbl_cours"));
+                Assert.True(Phone.WaitFor(() => Phone.TopPage is ClubcoursDetail));
+                Assert.Equal(favourite, ((ClubcoursDetail)Phone.TopPage).coursFavorie);
+                Phone.Tap(Phone.TopPage.FindByName<Image>("BT_Close"));
+                Assert.True(Phone.WaitFor(() => Phone.TopPage == page));
+            }
+            Assert.Empty(Phone.Crashes);
+        }
+
+        [Fact]
+        public void The_profile_photo_is_viewed_taken_and_deleted()
+        {
+            var main = Start.App(folder => Start.Config(folder, Member, Password));
+            var page = Open(main, "Plannings");
+            var button = El<Image>(page, "BTAppPhoto");
+            // The photo that a pick in the library would have left.
+            var photo = Path.Combine(Phone.AppFolder, "profil.png");
+            File.WriteAllBytes(photo, Phone.TakePicture());
+            Phone.Invoke(() => Application.Current.Properties["UrlPhoto"] = photo);
+
+            Phone.QueueAnswer("Consulter ma photo");
+            Phone.Tap(button);
+            Assert.True(Phone.WaitFor(() => Phone.TopPage is PhotoPage));
+            Assert.Equal(photo, ((FileImageSource)Within(Phone.TopPage).OfType<Image>().Single().Source).File);
+            Phone.Tap(Within(Phone.TopPage).OfType<Button>().Single());
+            Assert.True(Phone.WaitFor(() => Phone.TopPage == page));
+
+            Phone.QueueAnswer("Prendre une photo");
+            Phone.Tap(button);
+            Assert.True(Phone.WaitFor(() => Phone.TopPage is CameraPage1));
+            Phone.Tap(Phone.Invoke(() => Phone.ScreenControls[typeof(CameraPage1)](Phone.TopPage).Single(b => b.Text == "Prendre la photo")));
+            Assert.True(Phone.WaitFor(() => Phone.TopPage is FullCameraPagePage));
+            Phone.Back();
+            Assert.True(Phone.WaitFor(() => Phone.TopPage == page));
+
+            Phone.QueueAnswer("Supprimer");
+            Phone.Tap(button);
+            Assert.True(Phone.WaitFor(() => Phone.Dialogs.Any(d => d.Message == "Supression réussie")));
+            Assert.Equal("", Application.Current.Properties["UrlPhoto"]);
+            Assert.Equal("profil.png", ((FileImageSource)El<Image>(page, "BTCpt").Source).File);
             Assert.Empty(Phone.Crashes);
         }
     }
