@@ -411,8 +411,8 @@ namespace BelbeVo
                
                 listViewRecherche.ItemsSource = newP;
                 grdListeViewRecherche.IsVisible = true;
-                // An empty result still shows the list grid. lbl_no_event, whose text was set to
-                // the current plan date above, is shown instead of rows.
+                // An empty result still shows the list grid, with "Aucun résultat" (lbl_no_event)
+                // instead of rows.
                 if (newP.Count == 0) lbl_no_event.IsVisible = true;
                 else lbl_no_event.IsVisible = false;
             }
@@ -584,15 +584,15 @@ namespace BelbeVo
                 GRD_D6.BackgroundColor = unselectColor;
                 displayDays(0);
 
-                // This toggles between the filter panel and the schedule view. Returning to the
-                // schedule always shows lbl_no_event, whatever the list holds.
+                // This toggles between the filter panel and the schedule view. "Aucun résultat"
+                // (lbl_no_event) sits in the list's row: shown only when there is no row.
                 if (grd_Filter.IsVisible)
                 {
                     grd_Filter.IsVisible = false;
                     grd_club.IsVisible = true;
                     grd_Days.IsVisible = true;
-                    lbl_no_event.IsVisible = true;
-                    grdListeViewRecherche.IsVisible = true;
+                    grdListeViewRecherche.IsVisible = listViewRecherche.ItemsSource != null;
+                    lbl_no_event.IsVisible = !grdListeViewRecherche.IsVisible;
                 }
                 else
                 {
