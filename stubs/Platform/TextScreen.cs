@@ -159,10 +159,12 @@ namespace Platform
                     text.AppendLine(indent + "    " + string.Join("  ", Enumerable.Range(0, picker.Items.Count).Select(i => i + ":" + PickerItem(picker, i))));
                     return;
             }
-            if (e is Image picture && picture.Source is StreamImageSource stream && !Tappable(e))
+            if (e is Image picture && !(picture.Source is FileImageSource) && !Tappable(e))
             {
-                using (var bytes = stream.Stream(System.Threading.CancellationToken.None).Result)
-                    text.AppendLine(indent + "picture (" + bytes.Length + " bytes)");
+                if (picture.Source is StreamImageSource stream)
+                    using (var bytes = stream.Stream(System.Threading.CancellationToken.None).Result)
+                        text.AppendLine(indent + "picture (" + bytes.Length + " bytes)");
+                else if (picture.Source != null) text.AppendLine(indent + Name(picture));
                 return;
             }
             if (Tappable(e) || e is Label || e is InputView || e is ActivityIndicator)
@@ -205,7 +207,9 @@ namespace Platform
             {
                 case SwitchCell s: return "switch " + s.Text + ": " + (s.On ? "on" : "off");
                 case TextCell t: return t.Text + (string.IsNullOrEmpty(t.Detail) ? "" : " — " + t.Detail);
-                case ViewCell v: return Inline(v.View, true);
+                case ViewCell v:
+                    var colour = v.View?.BackgroundColor ?? Color.Default;
+                    return Inline(v.View, true) + (colour == Color.Default ? "" : "  (" + colour.ToHex() + ")");
                 default: return cell.ToString();
             }
         }
