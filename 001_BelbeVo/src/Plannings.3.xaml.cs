@@ -341,6 +341,9 @@ namespace BelbeVo
                 VerticalOptions = LayoutOptions.StartAndExpand
             };
             Grid.SetColumn(this.lbl_Club, 0);
+            TapGestureRecognizer tapClub = new TapGestureRecognizer();
+            tapClub.Tapped += this.LbJ_DateClick;
+            this.lbl_Club.GestureRecognizers.Add(tapClub);
             this.grd_club.Children.Add(this.lbl_Club);
 
             //Bouton "Semaine suivante"

@@ -81,9 +81,11 @@ namespace BelbeVo.Tests
         {
             var main = Start.App(folder => Start.Config(folder, idClubFav: "7"));
             var plannings = Open(main, "Plannings");
-            // As plannings' LbJ_DateClick opens it.
-            Phone.Invoke(() => { plannings.Navigation.PushModalAsync(new Favori { MainPage = main }, true); });
-            var favori = Assert.IsType<Favori>(Phone.TopPage);
+            Label club() => Phone.Invoke(() => plannings.LogicalChildren().OfType<Label>().Single(l => l.Parent is Grid g && g.Children.OfType<Image>().Any(i => (i.Source as FileImageSource)?.File == "DetailPlanningRouge.jpg")));
+            Assert.True(Phone.WaitFor(() => club()?.Text == "Antibes"));
+            Phone.Tap(club());
+            Assert.True(Phone.WaitFor(() => Phone.TopPage is Favori));
+            var favori = (Favori)Phone.TopPage;
             var picker = favori.FindByName<Picker>("MyFavorite");
 
             Assert.True(Phone.WaitFor(() => picker.SelectedItem != null));
@@ -94,7 +96,7 @@ namespace BelbeVo.Tests
             Assert.True(Phone.WaitFor(() => SavedConfig()?.IdClubFav == "12"));
 
             Phone.Tap(favori.FindByName<Image>("BT_Close"));
-            Assert.True(Phone.WaitFor(() => Phone.TopPage == plannings));
+            Assert.True(Phone.WaitFor(() => Phone.TopPage == plannings && club()?.Text == "Nice"));
             Assert.Empty(Phone.Crashes);
         }
 
