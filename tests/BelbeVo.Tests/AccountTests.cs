@@ -5,6 +5,8 @@ using Platform;
 using Xamarin.Forms;
 using Xunit;
 
+using static BelbeVo.Tests.Start;
+
 namespace BelbeVo.Tests
 {
     public class AccountTests
@@ -12,10 +14,6 @@ namespace BelbeVo.Tests
         // Members of the stand-in server's data; the base64 of each password holds a '+'.
         const string Mail = "camille.martin@belbevo.example", Password = "Belbe>vo?", PassBase64 = "QmVsYmU+dm8/";
         const string Mail2 = "lucas.bernard@belbevo.example", Password2 = "Zumba>>9";
-
-        static Config SavedConfig() => DataHelper.DeserializeToConfig(File.ReadAllText(Path.Combine(Phone.AppFolder, "config.xml")));
-
-        static Page Shown(MainPage main) => Phone.Invoke(() => ((NavigationPage)main.Detail).CurrentPage);
 
         static bool Showing(Page page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
 
@@ -34,9 +32,7 @@ namespace BelbeVo.Tests
         /// <summary>reservation, opened by its menu entry, once it shows the form or the bookings.</summary>
         static reservation OpenReservation(MainPage main)
         {
-            var menu = (MasterPage)main.Master;
-            Assert.True(Phone.WaitFor(() => menu.masterPageItems.Any(i => i.Title == "Réservation")));
-            Phone.TapRow(menu.ListView, Phone.Invoke(() => menu.masterPageItems.FindIndex(i => i.Title == "Réservation")));
+            Open(main, "Réservation");
             Assert.True(Phone.WaitFor(() => Shown(main) is reservation));
             var page = (reservation)Shown(main);
             Assert.True(Phone.WaitFor(() => Showing(page, "GRD_ID") != Showing(page, "GRD_Cpt")));

@@ -7,34 +7,19 @@ using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xunit;
 
+using static BelbeVo.Tests.Start;
+
 namespace BelbeVo.Tests
 {
     public class ClubsTests
     {
         static readonly string[] Names = { "BELBEVO Antibes", "BELBEVO Cannes", "BELBEVO Nice", "BELBEVO Sophia" };
 
-        /// <summary>Opens the side menu's entry with this title; returns the page then on top.</summary>
-        static Page Open(MainPage main, string title)
-        {
-            var menu = ((MasterPage)main.Master).ListView;
-            Assert.True(Phone.WaitFor(() => ((MasterPage)main.Master).masterPageItems.Any(i => i.Title == title), 30000));
-            Phone.Menu();
-            Phone.TapRow(menu, Phone.Invoke(() => ((MasterPage)main.Master).masterPageItems.FindIndex(i => i.Title == title)));
-            Phone.WaitIdle();
-            return Phone.TopPage;
-        }
-
         /// <summary>The rows of a list once it holds count rows, as the screen shows them.</summary>
         static List<Cell> Rows(ListView list, int count)
         {
             Assert.True(Phone.WaitFor(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Count == count, 30000));
             return Phone.Invoke(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.ToList());
-        }
-
-        static Config SavedConfig()
-        {
-            try { return DataHelper.DeserializeToConfig(File.ReadAllText(Path.Combine(Phone.AppFolder, "config.xml"))); }
-            catch (IOException) { return null; }
         }
 
         static string[] Topics => CrossFirebasePushNotification.Current.SubscribedTopics;
@@ -81,7 +66,7 @@ namespace BelbeVo.Tests
         {
             var main = Start.App(folder => Start.Config(folder, idClubFav: "7"));
             var plannings = Open(main, "Plannings");
-            Label club() => Phone.Invoke(() => plannings.LogicalChildren().OfType<Label>().Single(l => l.Parent is Grid g && g.Children.OfType<Image>().Any(i => (i.Source as FileImageSource)?.File == "DetailPlanningRouge.jpg")));
+            Label club() => Phone.Invoke(() => Within(plannings).OfType<Label>().Single(l => l.Parent is Grid g && g.Children.OfType<Image>().Any(i => (i.Source as FileImageSource)?.File == "DetailPlanningRouge.jpg")));
             Assert.True(Phone.WaitFor(() => club()?.Text == "Antibes"));
             Phone.Tap(club());
             Assert.True(Phone.WaitFor(() => Phone.TopPage is Favori));

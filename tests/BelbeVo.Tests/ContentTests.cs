@@ -21,11 +21,7 @@ namespace BelbeVo.Tests
         /// <summary>Opens the side menu and taps its row named title; the page then shown.</summary>
         static T Open<T>(MainPage main, string title) where T : Page
         {
-            Phone.Menu();
-            var list = ((MasterPage)main.Master).ListView;
-            int row = -1;
-            Assert.True(Phone.WaitFor(() => (row = list.ItemsSource?.Cast<MasterPageItem>().ToList().FindIndex(i => i.Title == title) ?? -1) >= 0));
-            Phone.TapRow(list, row);
+            Start.Open(main, title);
             Assert.True(Phone.WaitFor(() => Phone.TopPage is T));
             return (T)Phone.TopPage;
         }

@@ -13,6 +13,8 @@ using Xamarin.Forms;
 using Xunit;
 using Download = BelbeVo.Helpers.DataHelper.DownloadData;
 
+using static BelbeVo.Tests.Start;
+
 namespace BelbeVo.Tests
 {
     public class HelpersTests
@@ -116,7 +118,7 @@ namespace BelbeVo.Tests
             var viewer = Phone.Invoke(() => new PdfViewer(pdf));
             Phone.Invoke(() => main.Navigation.PushModalAsync(viewer));
 
-            Phone.Tap(viewer.Content.LogicalChildren().OfType<Label>().Single());
+            Phone.Tap(Within(viewer.Content).OfType<Label>().Single());
 
             Assert.Equal(pdf, Phone.OpenedUris.Single().OriginalString);
             foreach (var page in Phone.Invoke(() => new Page[] { new CalendarEvent(), new Temoignages(), new TemoignagesData() }))
@@ -126,11 +128,5 @@ namespace BelbeVo.Tests
             }
             Assert.Empty(Phone.Crashes);
         }
-    }
-
-    static class ElementExtensions
-    {
-        public static IEnumerable<Element> LogicalChildren(this Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(c.LogicalChildren()));
     }
 }

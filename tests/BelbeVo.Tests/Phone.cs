@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -49,6 +50,31 @@ namespace BelbeVo.Tests
             Platform.Phone.WaitIdle();
             return (MainPage)Platform.Phone.Application.MainPage;
         }
+
+        /// <summary>Opens the side menu's entry with this title; returns the page then on top.</summary>
+        public static Page Open(MainPage main, string title)
+        {
+            var master = (MasterPage)main.Master;
+            Assert.True(Platform.Phone.WaitFor(() => master.masterPageItems.Any(i => i.Title == title), 30000));
+            Platform.Phone.Menu();
+            Platform.Phone.TapRow(master.ListView, Platform.Phone.Invoke(() => master.masterPageItems.FindIndex(i => i.Title == title)));
+            Platform.Phone.WaitIdle();
+            return Platform.Phone.TopPage;
+        }
+
+        /// <summary>The page shown in the shell's Detail.</summary>
+        public static Page Shown(MainPage main) => Platform.Phone.Invoke(() => ((NavigationPage)main.Detail).CurrentPage);
+
+        /// <summary>The app's config.xml, or null while it is being written.</summary>
+        public static Class.Config SavedConfig()
+        {
+            try { return DataHelper.DeserializeToConfig(File.ReadAllText(Path.Combine(Platform.Phone.AppFolder, "config.xml"))); }
+            catch (IOException) { return null; }
+        }
+
+        /// <summary>An element and all it holds.</summary>
+        public static IEnumerable<Element> Within(Element e) =>
+            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Within));
 
         /// <summary>A config.xml as the app writes it.</summary>
         public static void Config(string appFolder, string mail = "", string pass = "", string idClubFav = "", int nbNotif = 4, params string[] topics)

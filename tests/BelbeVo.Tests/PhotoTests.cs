@@ -7,12 +7,12 @@ using SkiaSharp;
 using Xamarin.Forms;
 using Xunit;
 
+using static BelbeVo.Tests.Start;
+
 namespace BelbeVo.Tests
 {
     public class PhotoTests
     {
-        static Page Shown(MainPage main) => Phone.Invoke(() => ((NavigationPage)main.Detail).CurrentPage);
-
         static Button Control(CameraPage1 camera, string text) => Phone.Invoke(() => Phone.ScreenControls[typeof(CameraPage1)](camera).Single(b => b.Text.StartsWith(text)));
 
         static CameraPage1 OpenCamera(MainPage main)

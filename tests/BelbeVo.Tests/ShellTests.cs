@@ -8,22 +8,12 @@ using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xunit;
 
+using static BelbeVo.Tests.Start;
+
 namespace BelbeVo.Tests
 {
     public class ShellTests
     {
-        static Config SavedConfig() => DataHelper.DeserializeToConfig(File.ReadAllText(Path.Combine(Phone.AppFolder, "config.xml")));
-
-        static Page Shown(MainPage main) => Phone.Invoke(() => ((NavigationPage)main.Detail).CurrentPage);
-
-        static void Select(MainPage main, string title)
-        {
-            var menu = (MasterPage)main.Master;
-            Assert.True(Phone.WaitFor(() => menu.masterPageItems.Any(i => i.Title == title)));
-            Phone.TapRow(menu.ListView, Phone.Invoke(() => menu.masterPageItems.FindIndex(i => i.Title == title)));
-            Phone.WaitIdle();
-        }
-
         [Fact]
         public void First_start_shows_home_writes_the_default_config_and_subscribes_general()
         {
@@ -56,12 +46,12 @@ namespace BelbeVo.Tests
             Assert.Equal(new[] { "Accueil", "Actualités", "Évènements", "Conseils", "Cours", "Nos clubs", "Plannings", "Réservation", "Alertes", "Tarifs", "Règlement intérieur (PDF)", "À propos" },
                          Phone.Invoke(() => menu.masterPageItems.Select(i => i.Title).ToArray()));
             Phone.Menu();
-            Select(main, "Nos clubs");
+            Open(main, "Nos clubs");
             Assert.Same(main.clubsPage, Shown(main));
             Assert.False(main.IsPresented);
-            Select(main, "À propos");
+            Open(main, "À propos");
             Assert.IsType<AProposPage>(Shown(main));
-            Select(main, "Nos clubs");
+            Open(main, "Nos clubs");
             Assert.Same(main.clubsPage, Shown(main));
             Assert.Empty(Phone.Crashes);
         }
@@ -85,11 +75,11 @@ namespace BelbeVo.Tests
         {
             var main = Start.App(folder => Start.Config(folder));
 
-            Select(main, "Tarifs");
+            Open(main, "Tarifs");
             var web = Assert.IsType<WebPage>(Shown(main));
             var view = web.FindByName<WebView>("WB");
             Assert.Equal("https://www.belbevo.example/fr/tarifs/index.html?layout=false", Phone.Invoke(() => ((UrlWebViewSource)view.Source).Url));
-            Select(main, "Règlement intérieur (PDF)");
+            Open(main, "Règlement intérieur (PDF)");
 
             Assert.Equal(new[] { "https://www.belbevo.example/medias/reglement-interieur.pdf" }, Phone.OpenedUris.Select(u => u.OriginalString));
         }

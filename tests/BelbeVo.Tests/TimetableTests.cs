@@ -9,23 +9,14 @@ using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xunit;
 
+using static BelbeVo.Tests.Start;
+
 namespace BelbeVo.Tests
 {
     public class TimetableTests
     {
         static readonly DateTime Tomorrow = DateTime.Today.AddDays(1);
         const string Member = "camille.martin@belbevo.example", Password = "QmVsYmU+dm8/";
-
-        /// <summary>Opens the side menu's entry with this title; returns the page then on top.</summary>
-        static Page Open(MainPage main, string title)
-        {
-            var master = (MasterPage)main.Master;
-            Assert.True(Phone.WaitFor(() => master.masterPageItems.Any(i => i.Title == title), 30000));
-            Phone.Menu();
-            Phone.TapRow(master.ListView, Phone.Invoke(() => master.masterPageItems.FindIndex(i => i.Title == title)));
-            Phone.WaitIdle();
-            return Phone.TopPage;
-        }
 
         /// <summary>An element of a page, by name (plannings builds its page in code, with no name scope).</summary>
         static T El<T>(Page page, string name) =>
@@ -39,9 +30,6 @@ namespace BelbeVo.Tests
             Phone.Invoke(() => new TextScreen().Render());
             return Phone.Invoke(() => ((ITemplatedItemsView<Cell>)list).TemplatedItems.Cast<ViewCell>().ToList());
         }
-
-        static IEnumerable<Element> Within(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(Within));
 
         static Image Icon(ViewCell row, string file) =>
             Within(row.View).OfType<Image>().First(i => ((FileImageSource)i.Source).File == file);
