@@ -147,7 +147,7 @@ namespace BelbeVo
 					}
 					else
 					{
-						await DisplayAlert("Oups !", "Erreur de récupération des données des conseils, veuillez vérifier la connexion et redémarrer l'application", "J'ai compris");
+						await DisplayAlert("Oups !", "Erreur de récupération des données  des données des conseils, veuillez vérifier la connexion et redémarrer l'application", "J'ai compris");
 					}
 				}
 				else

@@ -645,7 +645,7 @@ namespace BelbeVo
                             {
                                 if (dataEvent == null||dataEvent.Count==0)
                                 {
-                                    lbl_no_event.Text = "Aucun évènement.";
+                                    lbl_no_event.Text = "Aucune évènement.";
                                     return;
                                 }
                                 else
@@ -678,10 +678,10 @@ namespace BelbeVo
                             });
                         }
                         else
-                            lbl_no_event.Text = "Aucun évènement.";
+                            lbl_no_event.Text = "Aucune évènement.";
                     }
                     else
-                        lbl_no_event.Text = "Aucun évènement.";
+                        lbl_no_event.Text = "Aucune évènement.";
 
 
                 }

@@ -1,5 +1,5 @@
 // Part of the stand-in web site (see Program.cs): where the app posts data. It takes any
-// non-empty content and answers it back with "OK"; empty content is refused.
+// non-empty content and answers it back as it came, with its content type; empty content is refused.
 using System.IO;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;

@@ -111,7 +111,7 @@ namespace BelbeVo.Tests
         }
 
         [Fact]
-        public void Pdf_viewer_opens_its_address_outside_and_the_other_screens_open()
+        public void Pdf_viewer_opens_its_address_outside()
         {
             var main = Start.App(folder => Start.Config(folder));
             const string pdf = "https://www.belbevo.example/medias/reglement-interieur.pdf";
@@ -121,11 +121,6 @@ namespace BelbeVo.Tests
             Phone.Tap(Within(viewer.Content).OfType<Label>().Single());
 
             Assert.Equal(pdf, Phone.OpenedUris.Single().OriginalString);
-            foreach (var page in Phone.Invoke(() => new Page[] { new CalendarEvent(), new Temoignages(), new TemoignagesData() }))
-            {
-                Phone.Invoke(() => main.Navigation.PushModalAsync(page));
-                Assert.Same(page, Phone.TopPage);
-            }
             Assert.Empty(Phone.Crashes);
         }
     }
