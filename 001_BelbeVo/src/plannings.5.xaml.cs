@@ -183,15 +183,12 @@ namespace BelbeVo
                     Centre entity = (Centre)pck_club.SelectedItem;
                     if (!string.IsNullOrEmpty(entity.filiales_id))
                     {
-                        // The config file is read only when conf has not been loaded yet, for
-                        // example by GetConfig.
-                        if (conf == null)
+                        // The config file is read again at each choice, so the answer below
+                        // keeps what other pages saved since.
+                        string str = await saveAndLoad.LoadTextAsync("config.xml") ?? "";
+                        if (!string.IsNullOrEmpty(str))
                         {
-                            string str = await saveAndLoad.LoadTextAsync("config.xml") ?? "";
-                            if (!string.IsNullOrEmpty(str))
-                            {
-                                conf = DataHelper.DeserializeToConfig(str);
-                            }
+                            conf = DataHelper.DeserializeToConfig(str);
                         }
                         // There is no prompt when the selected club is already the favourite
                         // (ClubFav, set once it is answered yes) or no config exists.

@@ -270,6 +270,26 @@ namespace BelbeVo.Tests
         }
 
         [Fact]
+        public void The_favourite_prompt_answered_yes_keeps_a_topic_saved_since_the_page_was_built()
+        {
+            var main = Start.App(folder => Start.Config(folder));
+            var alerts = Open(main, "Alertes").FindByName<ListView>("LST_Alertes");
+            Assert.True(Phone.WaitFor(() => ((ITemplatedItemsView<Cell>)alerts).TemplatedItems.Count == 4));
+            Phone.TapRow(alerts, 2);
+            Assert.True(Phone.WaitFor(() => SavedConfig()?.Notifications.Contains("12") == true));
+
+            var clubs = El<Picker>(Assert.IsType<plannings>(Open(main, "Plannings")), "pck_club");
+            Assert.True(Phone.WaitFor(() => clubs.Items.Count == 5));
+            Phone.Pick(clubs, clubs.Items.IndexOf("BELBEVO Antibes"));
+            Assert.True(Phone.WaitFor(() => Phone.PendingDialog?.Message == "voulez-vous mettre ce club en favori?"));
+            Phone.PendingDialog.Choose("Oui");
+
+            Assert.True(Phone.WaitFor(() => SavedConfig()?.IdClubFav == "7"));
+            Assert.Equal(new[] { "general", "12" }, SavedConfig().Notifications);
+            Assert.Empty(Phone.Crashes);
+        }
+
+        [Fact]
         public void A_session_detail_opens_with_the_members_favourite_course_state()
         {
             var main = Start.App(folder => Start.Config(folder, Member, Password, idClubFav: "12"));
