@@ -54,6 +54,7 @@ namespace BelbeVo
 
                     img.DownsampleToViewSize = true;
                     img.Success += Img_Success;
+                    img.Error += Img_Error;
                     img.CacheDuration = TimeSpan.FromDays(30);
                     img.RetryCount = 0;
                     img.RetryDelay = 250;
@@ -105,6 +106,7 @@ namespace BelbeVo
 
                     img.DownsampleToViewSize = true;
                     img.Success += Img_Success;
+                    img.Error += Img_Error;
                     img.CacheDuration = TimeSpan.FromDays(30);
                     img.RetryCount = 0;
                     img.RetryDelay = 250;
@@ -148,8 +150,19 @@ namespace BelbeVo
                 tmp.Children.Add(img);
 
                 slt_img.Children.Add(tmp);
-                // The busy indicator is only hidden here. If loading fails, with RetryCount at 0,
-                // it keeps spinning.
+                // The busy indicator is hidden here, or by Img_Error when loading fails.
+                busyImg.IsVisible = false;
+                busyImg.IsRunning = false;
+            });
+        }
+
+        /// <summary>
+        /// A picture that fails leaves the page without one; the spinner stops.
+        /// </summary>
+        private void Img_Error(object sender, FFImageLoading.Forms.CachedImageEvents.ErrorEventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
                 busyImg.IsVisible = false;
                 busyImg.IsRunning = false;
             });

@@ -164,6 +164,9 @@ namespace BelbeVo
                     // ListePlanning held before. DownloadData shows today's sessions once the data
                     // arrives.
                     pck_SelectedIndexChanged(null, null);
+                    // Back to the current week, as Search_Tapped does.
+                    btn_WeekNext.Text = "Semaine suivante";
+                    btn_WeekNext.CommandParameter = "0";
                     displayDays(0);
                 }
                 if (sender == BT_Map)

@@ -378,9 +378,11 @@ namespace BelbeVo
                 var ImageSizeVisible = (int)((Application.Current.MainPage.Width) - 10 - 10);
 
                 // Stops the chain once every class has been handled, and also straight away when
-                // the list is empty.
+                // the list is empty, with the spinner stopped.
                 if (currentindex >= LstCours.Count)
                 {
+                    busyImg.IsVisible = false;
+                    busyImg.IsRunning = false;
                     return;
                 }           
 

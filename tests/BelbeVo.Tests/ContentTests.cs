@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using FFImageLoading.Forms;
 using Platform;
 using Plugin.FirebasePushNotification;
@@ -153,18 +151,6 @@ namespace BelbeVo.Tests
             Assert.Empty(Phone.Crashes);
         }
 
-        /// <summary>Runs act with the server setting pointing at a closed port: every download fails.</summary>
-        static void Unreachable(Action act)
-        {
-            Start.Server();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Environment.SetEnvironmentVariable("BELBEVO_SERVER", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-            listener.Stop();
-            try { act(); }
-            finally { Environment.SetEnvironmentVariable("BELBEVO_SERVER", Start.ServerUrl); }
-        }
-
         [Fact]
         public void Unreachable_news_and_events_feeds_show_the_page_s_alert_once_the_page_shows()
         {
@@ -173,7 +159,7 @@ namespace BelbeVo.Tests
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) => alerts.Add(page.GetType().Name + ": " + args.Message));
             try
             {
-                Unreachable(() =>
+                Start.Unreachable(() =>
                 {
                     var main = Start.App(folder => Start.Config(folder));
                     // Started from notifications: each page shows the alert of its download at start.
@@ -200,7 +186,7 @@ namespace BelbeVo.Tests
             var main = Start.App(folder => Start.Config(folder));
             var page = Open<conseils>(main, "Conseils");
             Cards(page.FindByName<StackLayout>("slt_List1"), 2);
-            Unreachable(() =>
+            Start.Unreachable(() =>
             {
                 Phone.Tap(page.FindByName<Image>("BT_Ent"));
                 Assert.True(Phone.WaitFor(() => Phone.PendingDialog?.Message == Offline));
@@ -212,19 +198,20 @@ namespace BelbeVo.Tests
         }
 
         [Fact]
-        public void Empty_feeds_show_each_page_s_message_and_give_the_tips_tabs_back()
+        public void Empty_feeds_show_each_page_s_message_give_the_tips_tabs_back_and_stop_the_courses_spinner()
         {
             Start.Server();
-            var files = new[] { "actualites.json", "evenements.json", "conseils.json" }.ToDictionary(f => f, f => File.ReadAllText(Server.Site.DataPath(f)));
+            var files = new[] { "actualites.json", "evenements.json", "conseils.json", "cours.json" }.ToDictionary(f => f, f => File.ReadAllText(Server.Site.DataPath(f)));
             try
             {
-                foreach (var file in files.Keys) File.WriteAllText(Server.Site.DataPath(file), "{}");
+                foreach (var file in files.Keys) File.WriteAllText(Server.Site.DataPath(file), file == "cours.json" ? "[]" : "{}");
                 var main = Start.App(folder => Start.Config(folder));
 
                 Assert.True(Phone.WaitFor(() => main.actualitePage.FindByName<Label>("lbl_no_event").Text == "Aucune actualité."));
                 Assert.True(Phone.WaitFor(() => main.evenementsPage.FindByName<Label>("lbl_no_event").Text == "Aucun évènement."));
                 Assert.True(Phone.WaitFor(() => main.conseilsPage.FindByName<Label>("lbl_no_conseil").Text == "Aucun conseil."));
                 Assert.True(Phone.WaitFor(() => Released(main.conseilsPage)));
+                Assert.True(Phone.WaitFor(() => Released(main.coursPage)));
             }
             finally
             {

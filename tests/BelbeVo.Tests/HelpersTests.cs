@@ -59,6 +59,20 @@ namespace BelbeVo.Tests
         }
 
         [Fact]
+        public void A_stale_cache_is_answered_with_a_warning_when_the_site_is_unreachable()
+        {
+            Start.App(folder => Start.Config(folder));
+            var stale = MD5Core.GetHashString("menu") + "[" + ToolsHelper.ConvertDateTimeToTicks(DateTime.UtcNow.AddMinutes(-6)) + "].tmp";
+            File.WriteAllText(Path.Combine(Phone.AppFolder, stale), "[\"gardé\"]");
+
+            Unreachable(() =>
+            {
+                var warning = Events(d => d.DownloadClassic(ToolsHelper.TypeDownload.Get, Menu, null, "menu")).Single();
+                Assert.Equal((ToolsHelper.TypeEvent.Warning_NoDataMAJ_ReadFileSuccess, "[\"gardé\"]"), (warning.Type, Encoding.UTF8.GetString(warning.Result)));
+            });
+        }
+
+        [Fact]
         public void Downloads_that_fail_raise_their_errors()
         {
             Start.App(folder => Start.Config(folder));

@@ -51,6 +51,18 @@ namespace BelbeVo.Tests
             return (MainPage)Platform.Phone.Application.MainPage;
         }
 
+        /// <summary>Runs act with the server setting pointing at a closed port: every download fails.</summary>
+        public static void Unreachable(Action act)
+        {
+            Server();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Environment.SetEnvironmentVariable("BELBEVO_SERVER", "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+            listener.Stop();
+            try { act(); }
+            finally { Environment.SetEnvironmentVariable("BELBEVO_SERVER", ServerUrl); }
+        }
+
         /// <summary>Opens the side menu's entry with this title; returns the page then on top.</summary>
         public static Page Open(MainPage main, string title)
         {

@@ -188,6 +188,25 @@ namespace BelbeVo.Tests
         }
 
         [Fact]
+        public void The_club_timetable_tab_tapped_again_after_next_week_lists_today_on_its_first_day()
+        {
+            var main = Start.App(folder => Start.Config(folder));
+            var page = NiceTimetable(main);
+            var list = page.FindByName<ListView>("listViewRecherche");
+            var week = page.FindByName<Button>("btn_WeekNext");
+            Phone.Tap(week);
+            Phone.Tap(page.FindByName<Button>("btn_Filter"));
+            Phone.Invoke(() => page.ListePlanning = null);
+            Phone.Tap(page.FindByName<Image>("BT_Plan"));
+            Assert.True(Phone.WaitFor(() => page.ListePlanning != null && page.FindByName<Grid>("grd_Days").IsVisible));
+
+            Phone.Tap(page.FindByName<Grid>("GRD_D0"));
+            Assert.Equal(("Semaine suivante", "0"), (week.Text, (string)week.CommandParameter));
+            Assert.All(Shown(list), p => Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), p.horaires_date));
+            Assert.Empty(Phone.Crashes);
+        }
+
+        [Fact]
         public void A_club_page_shows_its_info_one_pin_its_mail_and_closes_dropping_its_topic()
         {
             var main = Start.App(folder => Start.Config(folder));

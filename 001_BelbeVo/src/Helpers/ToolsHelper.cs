@@ -35,7 +35,7 @@ namespace BelbeVo.Helpers
         static readonly HttpClient client = new HttpClient();
 
         /// <summary>
-        /// GET url, or POST param to it.
+        /// GET url, or POST param to it; null when the site can't be reached.
         /// </summary>
         public static Task<HttpResponseMessage> DownloadFlux(TypeDownload typeDownload, string url, StringContent param)
         {
@@ -50,12 +50,19 @@ namespace BelbeVo.Helpers
             return Send(request ?? new HttpRequestMessage(), typeDownload, url, param);
         }
 
-        static Task<HttpResponseMessage> Send(HttpRequestMessage request, TypeDownload typeDownload, string url, StringContent param)
+        static async Task<HttpResponseMessage> Send(HttpRequestMessage request, TypeDownload typeDownload, string url, StringContent param)
         {
             request.RequestUri = new Uri(BelbeVo.DataHelper.ServerUrl(url));
             request.Method = typeDownload == TypeDownload.Post ? HttpMethod.Post : HttpMethod.Get;
             if (typeDownload == TypeDownload.Post) request.Content = param;
-            return client.SendAsync(request);
+            try
+            {
+                return await client.SendAsync(request);
+            }
+            catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+            {
+                return null;
+            }
         }
 
         public static long ConvertDateTimeToTicks(DateTime date)
