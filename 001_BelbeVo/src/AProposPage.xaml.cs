@@ -59,10 +59,11 @@ namespace BelbeVo
 
         /// <summary>
         /// Navigating is hooked only after the first Navigated event, so loading the inline HTML
-        /// itself is not intercepted. Each later Navigated adds the handler again.
+        /// itself is not intercepted. It is hooked once: this handler then detaches itself.
         /// </summary>
         private void Label1_Navigated(object sender, WebNavigatedEventArgs e)
         {
+            label1.Navigated -= Label1_Navigated;
             label1.Navigating += Label1_Navigating;
         }
 

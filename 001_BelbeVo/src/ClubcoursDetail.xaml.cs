@@ -215,8 +215,8 @@ namespace BelbeVo
                     {
                         day = 0;
                     }
-                    // If the class day is today, today's date is used even when the start time has
-                    // already passed.
+                    // If the class day is today, today's date is used; a start time that has already
+                    // passed moves to next week's session below.
                     if (day == (int)DateTime.Now.DayOfWeek)
                     {
                         _today = DateTime.Now;
@@ -240,6 +240,7 @@ namespace BelbeVo
                         }
                     }
                     var start = new DateTime(_today.Year, _today.Month, _today.Day, _hour, _min, 0);
+                    if (start < DateTime.Now) start = start.AddDays(7);
 
                     MainPage.AddCalendar(start, start.AddMinutes(_duree), H.CoursLabel, nomCentre2 + " " + filiales_adresse2
                         , H.horaires_prof, false, AppointmentReminder.none, AppointmentStatus.busy);

@@ -30,7 +30,11 @@ namespace BelbeVo
                     Photo.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(ImageMerged.ToArray()));
                 }
                 else
+                {
+                    // Without a merged image the photo as taken is shown, with nothing to save.
+                    Photo.Source = ImageSource.FromStream(() => new System.IO.MemoryStream(img));
                     grd_btn_save.IsVisible = false;
+                }
             }
             catch (Exception ex)
             {

@@ -81,21 +81,19 @@ namespace BelbeVo
 
                         // MainPage.Width and Height stay at -1 until the first layout pass, and
                         // this runs from the constructor before that, so the display size stands
-                        // in. DeviceDisplay reports physical pixels, not layout units, so the
-                        // fallback width can be several times larger.
+                        // in. DeviceDisplay reports physical pixels, so it is divided by the
+                        // density to give layout units.
                         var width = Application.Current.MainPage.Width;
-                        if (width < 1) width = DeviceDisplay.MainDisplayInfo.Width;
+                        if (width < 1) width = DeviceDisplay.MainDisplayInfo.Width / DeviceDisplay.MainDisplayInfo.Density;
                         var height = Application.Current.MainPage.Height;
-                        if (height < 1) height = DeviceDisplay.MainDisplayInfo.Height;
+                        if (height < 1) height = DeviceDisplay.MainDisplayInfo.Height / DeviceDisplay.MainDisplayInfo.Density;
 
                         foreach (Class.Accueil a in lsImgAccueil)
                         {
                             var photo = new Photos();
 
                             // Images are asked for at twice the page width, for sharpness on dense
-                            // screens: a 400-unit-wide page requests 800. When width comes from
-                            // the display fallback, the doubled figure can be much larger than
-                            // needed.
+                            // screens: a 400-unit-wide page requests 800.
                             photo.photoURL = DataHelper.Thumbnailizer(a.caroussels_translation.fr.caroussels_image, (int)width*2) ?? "";
                             photo.webURL = @a.caroussels_translation.fr.caroussels_lien ?? "";
 

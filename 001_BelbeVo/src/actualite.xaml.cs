@@ -542,8 +542,8 @@ namespace BelbeVo
         }
 
         /// <summary>
-        /// Only Success is detached here. The Error handler stays attached to this image while the
-        /// next image takes over the field.
+        /// Both handlers are detached here, so a later event of this image cannot add a card or move
+        /// the index once the next image takes over the field.
         /// </summary>
         private void Img_Success(object sender, FFImageLoading.Forms.CachedImageEvents.SuccessEventArgs e)
         {
@@ -551,6 +551,7 @@ namespace BelbeVo
             var valeur = dataEvent[currentindex];
             
             img.Success -= Img_Success;
+            img.Error -= Img_Error;
             
 
             Device.BeginInvokeOnMainThread(() =>

@@ -194,7 +194,7 @@ namespace BelbeVo
             }
             catch (Exception ex)
             {
-
+                HideBusy();
             }
         }
 

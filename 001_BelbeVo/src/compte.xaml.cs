@@ -124,7 +124,7 @@ namespace BelbeVo
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            this.wbw_Cpt.Source = "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + conf.Mail + "&password=" + pwd + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false";
+                            this.wbw_Cpt.Source = "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Uri.EscapeDataString(conf.Mail) + "&password=" + Uri.EscapeDataString(pwd) + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false";
                         });
                     }
                 }
@@ -245,7 +245,7 @@ namespace BelbeVo
                 ShowBusy();
                 try
                 {
-                    var soup = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.belbevo.com/fr/flux/connect/index.html?email=" + login + "&password=" + passBase64);
+                    var soup = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.belbevo.com/fr/flux/connect/index.html?email=" + Uri.EscapeDataString(login) + "&password=" + Uri.EscapeDataString(passBase64));
                     HideBusy();
                     if (!String.IsNullOrEmpty(soup))
                     {
@@ -378,7 +378,7 @@ namespace BelbeVo
                                 {
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
-                                        this.wbw_Cpt.Source = "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + conf.Mail + "&password=" + pwd + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false";
+                                        this.wbw_Cpt.Source = "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Uri.EscapeDataString(this.ENT_mail.Text.Trim()) + "&password=" + Uri.EscapeDataString(pwd) + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false";
                                     });
                                 }
                             }

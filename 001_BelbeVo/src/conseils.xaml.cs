@@ -599,8 +599,9 @@ namespace BelbeVo
             
 
 
-            // Only Success is detached here, so the image keeps its Error handler.
+            // Both handlers are detached here, so a later error of this image adds no card.
             img.Success -= Img_Success;
+            img.Error -= Img_Error;
 
 
             Device.BeginInvokeOnMainThread(() =>

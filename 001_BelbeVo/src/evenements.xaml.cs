@@ -521,9 +521,10 @@ namespace BelbeVo
 
             var item = dataEvent[currentindex];
 
-            // Only Success is detached here. The chain moves on by calling ForeachImage, which
+            // Both handlers are detached here. The chain moves on by calling ForeachImage, which
             // replaces img with a new instance.
             img.Success -= Img_Success;
+            img.Error -= Img_Error;
 
             Device.BeginInvokeOnMainThread(() =>
             {

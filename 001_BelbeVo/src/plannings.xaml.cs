@@ -751,11 +751,11 @@ namespace BelbeVo
                 if (!string.IsNullOrEmpty(conf?.Mail))
                 {
                     // When ClubFav is true, a tap removes the favourite by sending an empty club
-                    // id. The flag and icon are cleared without checking the response.
+                    // id. The flag and icon are cleared only when the server accepts it.
                     if (this.ClubFav)
                     {
                         var json = await BelbeVoServices.SendUpdateFavorite("", conf.Mail);
-
+                        if (json == null) return;
 
                         Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
                         {

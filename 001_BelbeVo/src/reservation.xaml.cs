@@ -122,7 +122,7 @@ namespace BelbeVo
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
-                            wbw_Cpt.Source = "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + conf.Mail + "&password=" + pwd + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false";
+                            wbw_Cpt.Source = "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Uri.EscapeDataString(conf.Mail) + "&password=" + Uri.EscapeDataString(pwd) + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false";
                         });
                     }
                 }
@@ -177,7 +177,7 @@ namespace BelbeVo
             try
             {
                 ShowBusy();
-                String resultString = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sport-club.example/fr/flux/connect/index.html?email=" + login + "&password=" + passBase64);
+                String resultString = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sport-club.example/fr/flux/connect/index.html?email=" + Uri.EscapeDataString(login) + "&password=" + Uri.EscapeDataString(passBase64));
                 HideBusy();
 
                 if (!string.IsNullOrEmpty(resultString))
@@ -274,7 +274,7 @@ namespace BelbeVo
                                 {
                                     Device.BeginInvokeOnMainThread(() =>
                                     {
-                                        wbw_Cpt.Source = "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + conf.Mail + "&password=" + pwd + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false";
+                                        wbw_Cpt.Source = "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Uri.EscapeDataString(ENT_mail.Text.Trim()) + "&password=" + Uri.EscapeDataString(pwd) + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false";
                                     });
                                 }
                             }

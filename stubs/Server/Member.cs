@@ -12,13 +12,13 @@ namespace Server
     {
         static partial void MapMember(WebApplication app)
         {
-            // The app sends the e-mail and the base64 password as they are, not URL-encoded: a '+'
-            // arrives as a space and is put back. Answers the member's account, else ["-1"].
+            // The e-mail and the base64 password of the query. Answers the member's account, else
+            // ["-1"].
             app.MapGet("/fr/flux/connect/index.html", (string email, string password) =>
             {
                 var membre = Data("membres.json").AsArray().FirstOrDefault(m =>
-                    string.Equals((string)m["utilisateur"]["fiche"]["email"], (email ?? "").Replace(' ', '+'), StringComparison.OrdinalIgnoreCase)
-                    && Convert.ToBase64String(Encoding.UTF8.GetBytes((string)m["password"])) == (password ?? "").Replace(' ', '+'));
+                    string.Equals((string)m["utilisateur"]["fiche"]["email"], email, StringComparison.OrdinalIgnoreCase)
+                    && Convert.ToBase64String(Encoding.UTF8.GetBytes((string)m["password"])) == password);
                 if (membre == null) return Json(new JsonArray("-1"));
                 var utilisateur = membre["utilisateur"].DeepClone();
                 utilisateur["idSession"] = Guid.NewGuid().ToString("N");

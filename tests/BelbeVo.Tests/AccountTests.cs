@@ -17,6 +17,8 @@ namespace BelbeVo.Tests
 
         static bool Showing(Page page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
 
+        static string Escaped(string value) => System.Uri.EscapeDataString(value);
+
         static string Url(Page page, string webView) => Phone.Invoke(() => (page.FindByName<WebView>(webView).Source as UrlWebViewSource)?.Url);
 
         /// <summary>compte, opened by the home page's account icon, once it shows the form or the account.</summary>
@@ -65,7 +67,7 @@ namespace BelbeVo.Tests
 
             Assert.True(Phone.WaitFor(() => SavedConfig()?.Mail == Mail));
             Assert.Equal(PassBase64, SavedConfig().Pass);
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Mail + "&password=" + Password
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Escaped(Mail) + "&password=" + Escaped(Password)
                                                                    + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false"));
             Assert.True(Showing(page, "GRD_Cpt") && Showing(page, "GRD_btn") && !Showing(page, "GRD_ID"));
             var tabs = Phone.Invoke(() => page.FindByName<Grid>("GRD_btn").Children.OfType<Button>().ToDictionary(b => b.Text));
@@ -96,7 +98,7 @@ namespace BelbeVo.Tests
 
             Assert.True(Phone.WaitFor(() => SavedConfig()?.Mail == Mail2));
             Assert.Equal(DataHelper.Base64Encode(Password2), SavedConfig().Pass);
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Mail2 + "&password=" + Password2
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Escaped(Mail2) + "&password=" + Escaped(Password2)
                                                                    + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false"));
             Assert.True(Showing(page, "GRD_Cpt") && Showing(page, "GRD_Deconnect") && !Showing(page, "GRD_ID"));
             SignOut(page);
@@ -112,9 +114,25 @@ namespace BelbeVo.Tests
             var page = OpenCompte(main);
 
             Assert.True(Showing(page, "GRD_Cpt") && !Showing(page, "GRD_ID"));
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Mail + "&password=" + Password
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Escaped(Mail) + "&password=" + Escaped(Password)
                                                                    + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false"));
             Assert.Empty(Phone.Dialogs);
+        }
+
+        [Fact]
+        public void A_config_that_does_not_read_still_signs_in_on_both_pages()
+        {
+            var main = Start.App(folder => File.WriteAllText(Path.Combine(folder, "config.xml"), "<Config>"));
+
+            Page page = OpenCompte(main);
+            SignIn(page, Mail, Password);
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Escaped(Mail) + "&password=" + Escaped(Password)
+                                                                   + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false"));
+            page = OpenReservation(main);
+            SignIn(page, Mail2, Password2);
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Escaped(Mail2) + "&password=" + Escaped(Password2)
+                                                                   + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false"));
+            Assert.Empty(Phone.Crashes);
         }
 
         [Theory]

@@ -59,7 +59,7 @@ namespace BelbeVo.Tests
         }
 
         [Fact]
-        public void A_stale_cache_is_answered_with_a_warning_when_the_site_is_unreachable()
+        public void A_stale_cache_is_answered_with_a_warning_and_no_cache_with_an_error_when_the_site_is_unreachable()
         {
             Start.App(folder => Start.Config(folder));
             var stale = MD5Core.GetHashString("menu") + "[" + ToolsHelper.ConvertDateTimeToTicks(DateTime.UtcNow.AddMinutes(-6)) + "].tmp";
@@ -69,6 +69,7 @@ namespace BelbeVo.Tests
             {
                 var warning = Events(d => d.DownloadClassic(ToolsHelper.TypeDownload.Get, Menu, null, "menu")).Single();
                 Assert.Equal((ToolsHelper.TypeEvent.Warning_NoDataMAJ_ReadFileSuccess, "[\"gardé\"]"), (warning.Type, Encoding.UTF8.GetString(warning.Result)));
+                Assert.Equal(ToolsHelper.TypeEvent.ErrorClassic_NoData, Events(d => d.DownloadClassic(ToolsHelper.TypeDownload.Get, Menu, null, "x")).Single().Type);
             });
         }
 

@@ -133,7 +133,7 @@ namespace BelbeVo.Helpers
                         if (string.IsNullOrEmpty(fileForData))
                         {
                             HttpResponseMessage response = await ToolsHelper.DownloadFlux(typeDownload, url, param);
-                            if (response.IsSuccessStatusCode)
+                            if (null != response && response.IsSuccessStatusCode)
                             {
                                 myArgs = new ResultArgs(await response.Content.ReadAsByteArrayAsync(), "Récupération des données réussie!", "Données bien récupérées", ToolsHelper.TypeEvent.SuccessClassic_NewData);
                                 // The success event is raised before the bytes are saved, so a
@@ -219,7 +219,7 @@ namespace BelbeVo.Helpers
                         OnDownloadError(this, myArgs);
 
                         HttpResponseMessage response2 = await ToolsHelper.DownloadFlux(typeDownload, url, param);
-                        if (response2.IsSuccessStatusCode)
+                        if (null != response2 && response2.IsSuccessStatusCode)
                         {
                             myArgs = new ResultArgs(await response2.Content.ReadAsByteArrayAsync(), "Récupération des données réussie!", "Données bien récupérées", ToolsHelper.TypeEvent.SuccessClassic_NewData);
                             OnDownloadSuccess(this, myArgs);
