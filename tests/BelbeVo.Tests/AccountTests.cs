@@ -17,7 +17,14 @@ namespace BelbeVo.Tests
 
         static bool Showing(Page page, string name) => Phone.Invoke(() => page.FindByName<VisualElement>(name).IsVisible);
 
-        static string Escaped(string value) => System.Uri.EscapeDataString(value);
+        /// <summary>The web view's address after a sign-in on compte or reservation.</summary>
+        static string CompteAutologin(string mail, string password) =>
+            "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + System.Uri.EscapeDataString(mail) + "&password=" + System.Uri.EscapeDataString(password)
+            + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false";
+
+        static string ReservationAutologin(string mail, string password) =>
+            "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + System.Uri.EscapeDataString(mail) + "&password=" + System.Uri.EscapeDataString(password)
+            + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false";
 
         static string Url(Page page, string webView) => Phone.Invoke(() => (page.FindByName<WebView>(webView).Source as UrlWebViewSource)?.Url);
 
@@ -67,8 +74,7 @@ namespace BelbeVo.Tests
 
             Assert.True(Phone.WaitFor(() => SavedConfig()?.Mail == Mail));
             Assert.Equal(PassBase64, SavedConfig().Pass);
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Escaped(Mail) + "&password=" + Escaped(Password)
-                                                                   + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false"));
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == CompteAutologin(Mail, Password)));
             Assert.True(Showing(page, "GRD_Cpt") && Showing(page, "GRD_btn") && !Showing(page, "GRD_ID"));
             var tabs = Phone.Invoke(() => page.FindByName<Grid>("GRD_btn").Children.OfType<Button>().ToDictionary(b => b.Text));
             Phone.Tap(tabs["Mes commandes"]);
@@ -98,8 +104,7 @@ namespace BelbeVo.Tests
 
             Assert.True(Phone.WaitFor(() => SavedConfig()?.Mail == Mail2));
             Assert.Equal(DataHelper.Base64Encode(Password2), SavedConfig().Pass);
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Escaped(Mail2) + "&password=" + Escaped(Password2)
-                                                                   + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false"));
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == ReservationAutologin(Mail2, Password2)));
             Assert.True(Showing(page, "GRD_Cpt") && Showing(page, "GRD_Deconnect") && !Showing(page, "GRD_ID"));
             SignOut(page);
             Assert.Empty(Phone.Dialogs);
@@ -114,8 +119,7 @@ namespace BelbeVo.Tests
             var page = OpenCompte(main);
 
             Assert.True(Showing(page, "GRD_Cpt") && !Showing(page, "GRD_ID"));
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Escaped(Mail) + "&password=" + Escaped(Password)
-                                                                   + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false"));
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == CompteAutologin(Mail, Password)));
             Assert.Empty(Phone.Dialogs);
         }
 
@@ -126,12 +130,10 @@ namespace BelbeVo.Tests
 
             Page page = OpenCompte(main);
             SignIn(page, Mail, Password);
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.belbevo.com/fr/flux/autologin/index.html?email=" + Escaped(Mail) + "&password=" + Escaped(Password)
-                                                                   + "&lien=https://www.belbevo.com/fr/account/appli/index.html?layout=false"));
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == CompteAutologin(Mail, Password)));
             page = OpenReservation(main);
             SignIn(page, Mail2, Password2);
-            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == "https://www.sport-club.example/fr/flux/autologin/index.html?email=" + Escaped(Mail2) + "&password=" + Escaped(Password2)
-                                                                   + "&lien=https://www.sport-club.example/fr/account/reservations/index.html?layout=false"));
+            Assert.True(Phone.WaitFor(() => Url(page, "wbw_Cpt") == ReservationAutologin(Mail2, Password2)));
             Assert.Empty(Phone.Crashes);
         }
 
