@@ -42,8 +42,8 @@ namespace BelbeVo
            
             CentreSelect = c;
             InitializeComponent();
-            // The timetable rows are club.5's: the session's fields, its taps and its colours.
-            listViewRecherche.ItemTemplate = new DataTemplate(new cs { root = this }.LoadDataTemplate);
+            // The timetable rows are built by HoraireCellTemplate: the session's fields, its taps and its colours.
+            listViewRecherche.ItemTemplate = new DataTemplate(new HoraireCellTemplate { root = this }.LoadDataTemplate);
        
             try
             {

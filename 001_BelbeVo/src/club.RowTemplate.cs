@@ -8,7 +8,7 @@ namespace BelbeVo
 {
 	public partial class club : ContentPage
 	{
-		private sealed partial class cs
+		private sealed partial class HoraireCellTemplate
 		{
 			internal club root;
 
