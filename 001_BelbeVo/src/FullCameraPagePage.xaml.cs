@@ -103,11 +103,9 @@ namespace BelbeVo
 
                 if (result.Success)
                 {
-                    var image = result.Image;
-                    var filter = result.ImageFilter;
                     // The result opens as a new page rather than updating this one, and it
                     // inherits MainPage so the menu keeps working.
-                    await Navigation.PushAsync(new FullCameraPagePage(image, result.NameFilter, filter) { MainPage = this.MainPage }, true);
+                    await Navigation.PushAsync(new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage }, true);
                 }
             }
             catch (Exception ex)

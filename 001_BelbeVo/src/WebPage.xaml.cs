@@ -115,10 +115,7 @@ namespace BelbeVo
 
                 if (result.Success)
                 {
-                    byte[] _img = result.Image;
-                    byte[] p = result.ImageFilter;
-
-                    FullCameraPagePage fcam = new FullCameraPagePage(_img, result.NameFilter, p) { MainPage = this.MainPage };
+                    FullCameraPagePage fcam = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
                     await Navigation.PushAsync(fcam, true);
 
 

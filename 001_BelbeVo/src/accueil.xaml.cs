@@ -173,10 +173,7 @@ namespace BelbeVo
 
                 if (result.Success)
                 {
-                    var photoBytes = result.Image;
-                    var photoFilter = result.ImageFilter;
-                    var photoName = result.NameFilter;
-                    var displayFullPage = new FullCameraPagePage(photoBytes, photoName, photoFilter) { MainPage = this.MainPage };
+                    var displayFullPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
 
                     await Navigation.PushAsync(displayFullPage, true);
                 }

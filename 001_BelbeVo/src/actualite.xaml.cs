@@ -393,9 +393,7 @@ namespace BelbeVo
                 // If the capture did not succeed, the camera simply closes and nothing else opens.
                 if (result.Success)
                 {                   
-                    Byte[] photoBytes = result.Image;
-                    Byte[] imageFilterBytes = result.ImageFilter;
-                    FullCameraPagePage apage = new FullCameraPagePage(photoBytes, result.NameFilter,imageFilterBytes);
+                    FullCameraPagePage apage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter);
                     apage.MainPage = this.MainPage;
                     await this.Navigation.PushAsync(apage, true);
                 }

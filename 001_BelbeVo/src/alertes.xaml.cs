@@ -235,10 +235,7 @@ namespace BelbeVo
 
                 if (result.Success)
                 {
-                    var image = result.Image;
-                    var imageFilter = result.ImageFilter;
-                    
-                    FullCameraPagePage fullCameraPagePage = new FullCameraPagePage(image, result.NameFilter, imageFilter) { MainPage = MainPage };
+                    FullCameraPagePage fullCameraPagePage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = MainPage };
                     
                     await Navigation.PushAsync(fullCameraPagePage, true);
                 }

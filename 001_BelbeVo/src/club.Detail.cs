@@ -23,12 +23,12 @@ namespace BelbeVo
                 var NewItem = ListePlanning.Find(x => x.horaires_id == HoraireID);
                 if (NewItem != null)
                 {
-                    ClubcoursDetail Athletisme = new ClubcoursDetail(NewItem.cours_id, CentreSelect.filiales_nom, NewItem.horaires_debutFormat, NewItem, CentreSelect.filiales_adresse);
+                    ClubcoursDetail clubcoursDetail = new ClubcoursDetail(NewItem.cours_id, CentreSelect.filiales_nom, NewItem.horaires_debutFormat, NewItem, CentreSelect.filiales_adresse);
                     // The detail page gets this page and MainPage so it can reach back to them
                     // after the modal closes.
-                    Athletisme.MainPage = this.MainPage;
-                    Athletisme.clubPage = this;
-                    await Navigation.PushModalAsync(Athletisme);
+                    clubcoursDetail.MainPage = this.MainPage;
+                    clubcoursDetail.clubPage = this;
+                    await Navigation.PushModalAsync(clubcoursDetail);
                 }
 
 

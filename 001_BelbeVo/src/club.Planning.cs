@@ -244,24 +244,21 @@ namespace BelbeVo
 
                 if (pck_typeCours.SelectedItem != null)
                 {
-                    TypeCours typeCours = null;
-                    typeCours = (TypeCours)pck_typeCours.SelectedItem;
+                    TypeCours typeCours = (TypeCours)pck_typeCours.SelectedItem;
 
                     if (!string.IsNullOrEmpty(typeCours.id))
                         url += "typecours="     + typeCours.id + "&";
                 }
                 if (pck_cours.SelectedItem != null)
                 {
-                    Cours cours = null;
-                    cours = (Cours)pck_cours.SelectedItem;
+                    Cours cours = (Cours)pck_cours.SelectedItem;
 
                     if (!string.IsNullOrEmpty(cours.cours_id))
                         url += "cours_id="      + cours.cours_id + "&";
                 }
                 if (pck_creneaux.SelectedItem != null)
                 {
-                    Crenaux creneaux = null;
-                    creneaux = (Crenaux)pck_creneaux.SelectedItem;
+                    Crenaux creneaux = (Crenaux)pck_creneaux.SelectedItem;
 
                     if (!string.IsNullOrEmpty(creneaux.id))
                         url += "crenaux="       + creneaux.id + "&";

@@ -129,19 +129,19 @@ namespace BelbeVo
         {
             try
             {
-                Color ForgroundColor = Color.FromHex("#18699a");
-                Color unselectColor = Color.FromHex("#053552");
+                Color colorActif = Color.FromHex("#18699a");
+                Color colorInactif = Color.FromHex("#053552");
 
                 if (sender == BT_Info)
                 {
                     GRD_Info.IsVisible = true;
                     GRD_Map.IsVisible = false;
                     GRD_Plan.IsVisible = false;
-                    BT_Map.BackgroundColor = unselectColor;
+                    BT_Map.BackgroundColor = colorInactif;
                     BT_Map.Source = "IconeLocBleu.png";
-                    BT_Info.BackgroundColor = ForgroundColor;
+                    BT_Info.BackgroundColor = colorActif;
                     BT_Info.Source = "IconeInfosBlanc.png";
-                    BT_Plan.BackgroundColor = unselectColor;
+                    BT_Plan.BackgroundColor = colorInactif;
                     BT_Plan.Source = "IconePlanningBleu.png";
                 }
 
@@ -151,11 +151,11 @@ namespace BelbeVo
                     GRD_Plan.IsVisible = true;
                     GRD_Info.IsVisible = false;
                     GRD_Map.IsVisible = false;
-                    BT_Map.BackgroundColor = unselectColor;
+                    BT_Map.BackgroundColor = colorInactif;
                     BT_Map.Source = "IconeLocBleu.png";
-                    BT_Info.BackgroundColor = unselectColor;
+                    BT_Info.BackgroundColor = colorInactif;
                     BT_Info.Source = "IconeInfosBleu.png";
-                    BT_Plan.BackgroundColor = ForgroundColor;
+                    BT_Plan.BackgroundColor = colorActif;
                     BT_Plan.Source = "IconePlanningBlanc.png";
                     
                     DownloadData();
@@ -174,11 +174,11 @@ namespace BelbeVo
                     GRD_Map.IsVisible = true;
                     GRD_Info.IsVisible = false;
                     GRD_Plan.IsVisible = false;
-                    BT_Map.BackgroundColor = ForgroundColor;
+                    BT_Map.BackgroundColor = colorActif;
                     BT_Map.Source = "IconeLocBlanc.png";
-                    BT_Info.BackgroundColor = unselectColor;
+                    BT_Info.BackgroundColor = colorInactif;
                     BT_Info.Source = "IconeInfosBleu.png";
-                    BT_Plan.BackgroundColor = unselectColor;
+                    BT_Plan.BackgroundColor = colorInactif;
                     BT_Plan.Source = "IconePlanningBleu.png";
 
                     try
@@ -443,14 +443,12 @@ namespace BelbeVo
                     // recycling can give two neighbouring rows the same colour.
                     if (isRowEven)
                     {
-                        Color d = Color.FromHex("#ffffff");
-                        viewCell.View.BackgroundColor = d;
+                        viewCell.View.BackgroundColor = Color.FromHex("#ffffff");
                        
                     }
                     else
                     {
-                        Color d = Color.FromHex("#fff6f7");
-                        viewCell.View.BackgroundColor = d;
+                        viewCell.View.BackgroundColor = Color.FromHex("#fff6f7");
                     }
 
                   
@@ -468,20 +466,17 @@ namespace BelbeVo
                     if (l_prof != null)
                         if (l_prof.Text.Trim()=="Cours Annulé" || l_prof.Text.ToLower().Trim()=="cours annulé")
                         {
-                            Color d = Color.FromHex("#e84248");
-                            viewCell.View.BackgroundColor = d;
+                            viewCell.View.BackgroundColor = Color.FromHex("#e84248");
                         }
                     if (l_prof != null)
                         if (l_prof.Text.Trim() == "Evènement" || l_prof.Text.ToLower().Trim() == "événement")
                         {
-                            Color d = Color.FromHex("#fac024");
-                            viewCell.View.BackgroundColor = d;
+                            viewCell.View.BackgroundColor = Color.FromHex("#fac024");
                         }
                     if (l_cours != null)
                         if (l_cours.Text.Trim() == "Evènement" || l_cours.Text.ToLower().Trim() == "événement")
                         {
-                            Color d = Color.FromHex("#fac024");
-                            viewCell.View.BackgroundColor = d;
+                            viewCell.View.BackgroundColor = Color.FromHex("#fac024");
                         }
                     // When the course name is a trainee entry, the teacher label is cleared.
                     // l_prof is not null-checked on this path, so a missing label throws and the
@@ -524,15 +519,15 @@ namespace BelbeVo
             Planning2 hp= ListePlanning.Find(x => x.horaires_id == HoraireID);
             if (hp != null)
             {
-                DateTime dateDebu = DateTime.Parse(hp.horaires_debut);
+                DateTime dateDebut = DateTime.Parse(hp.horaires_debut);
                 DateTime dateFin = DateTime.Parse(hp.horaires_fin);
                     string title = hp.cours.cours_translation.fr.cours_libelle;
-                    string notes = CentreSelect.filiales_nom + " " + CentreSelect.filiales_adresse;
-                string location = hp.horaires_prof;
+                    string location = CentreSelect.filiales_nom + " " + CentreSelect.filiales_adresse;
+                string details = hp.horaires_prof;
                 
-                // Title, location and notes are handed to MainPage: the course name, the teacher
-                // field, and the club name with its address.
-                MainPage.AddCalendar(dateDebu, dateFin, title, notes, location, false, AppointmentReminder.none, AppointmentStatus.busy);
+                // Title, location and details are handed to MainPage: the course name, the club
+                // name with its address, and the teacher field.
+                MainPage.AddCalendar(dateDebut, dateFin, title, location, details, false, AppointmentReminder.none, AppointmentStatus.busy);
             }
 
             
@@ -576,15 +571,15 @@ namespace BelbeVo
                 // Opening the search always goes back to the first week and the first day, with
                 // day 0 highlighted.
                 btn_WeekNext.CommandParameter = "0";
-                Color ForgroundColor = Color.FromHex("#0f69af");
-                Color unselectColor = Color.FromHex("#5594c4");
-                GRD_D0.BackgroundColor = ForgroundColor;
-                GRD_D1.BackgroundColor = unselectColor;
-                GRD_D2.BackgroundColor = unselectColor;
-                GRD_D3.BackgroundColor = unselectColor;
-                GRD_D4.BackgroundColor = unselectColor;
-                GRD_D5.BackgroundColor = unselectColor;
-                GRD_D6.BackgroundColor = unselectColor;
+                Color colorActif = Color.FromHex("#0f69af");
+                Color colorInactif = Color.FromHex("#5594c4");
+                GRD_D0.BackgroundColor = colorActif;
+                GRD_D1.BackgroundColor = colorInactif;
+                GRD_D2.BackgroundColor = colorInactif;
+                GRD_D3.BackgroundColor = colorInactif;
+                GRD_D4.BackgroundColor = colorInactif;
+                GRD_D5.BackgroundColor = colorInactif;
+                GRD_D6.BackgroundColor = colorInactif;
                 displayDays(0);
 
                 // This toggles between the filter panel and the schedule view. "Aucun résultat"

@@ -34,14 +34,12 @@ namespace BelbeVo
 
         if (result.Success)
         {
-          byte[] image = result.Image;
-          byte[] imagefilter = result.ImageFilter;
 
           // Both the raw image and the filtered copy are handed on, together with the filter's
           // name.
-          var myCameraPage = new FullCameraPagePage(image, result.NameFilter, imagefilter) { MainPage = this.MainPage };
+          var fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
 
-          await Navigation.PushAsync(myCameraPage ,true);
+          await Navigation.PushAsync(fullCameraPage ,true);
         }
 
 

@@ -76,11 +76,11 @@ namespace BelbeVo
           {
             // OfType drops any parsed entry that is not a Centre, so an empty list can still reach
             // the view.
-            List<Centre> r = parsedObjects.OfType<Centre>().ToList();
+            List<Centre> centres = parsedObjects.OfType<Centre>().ToList();
 
-            if (r != null)
+            if (centres != null)
             {
-              dataCentres = r;
+              dataCentres = centres;
 
               // ItemsSource must be set on the UI thread because the continuation after the await
               // may not run there.
@@ -160,8 +160,8 @@ namespace BelbeVo
     {
       try
       {
-        Color sbleufongsb = Color.FromHex("#18699a");
-        Color sbleufondsb = Color.FromHex("#053552");
+        Color colorActif = Color.FromHex("#18699a");
+        Color colorInactif = Color.FromHex("#053552");
 
         if (sender == BT_Map)
         {
@@ -170,10 +170,10 @@ namespace BelbeVo
 
           //#18699a
 
-          BT_Map.BackgroundColor = sbleufongsb;
+          BT_Map.BackgroundColor = colorActif;
           BT_Map.Source = "IconeLocBlanc.png";
 
-          BT_List.BackgroundColor = sbleufondsb;
+          BT_List.BackgroundColor = colorInactif;
           BT_List.Source = "IconeListeBleu.png";
 
           try
@@ -216,10 +216,10 @@ namespace BelbeVo
 
 
           //#18699a
-          BT_Map.BackgroundColor = sbleufondsb;
+          BT_Map.BackgroundColor = colorInactif;
           BT_Map.Source = "IconeLocBleu.png";
 
-          BT_List.BackgroundColor = sbleufongsb;
+          BT_List.BackgroundColor = colorActif;
           BT_List.Source = "IconeListeBlanc.png";
         }
 
@@ -248,14 +248,11 @@ namespace BelbeVo
           if (rowIndex % 2 == 0)
           {
 
-            Color sbleufongsb = Color.FromHex("#2076A9");
-
-            viewCell.View.BackgroundColor = sbleufongsb;
+            viewCell.View.BackgroundColor = Color.FromHex("#2076A9");
           }
           else
           {
-            Color sbleufonlsb = Color.FromHex("#18699A");
-            viewCell.View.BackgroundColor = sbleufonlsb;
+            viewCell.View.BackgroundColor = Color.FromHex("#18699A");
 
           }
         }
@@ -284,8 +281,7 @@ namespace BelbeVo
 
           if ((map != null) && (map.VisibleRegion != null))
           {
-            Position positionOld;
-            positionOld = map.VisibleRegion.Center;
+            Position positionOld = map.VisibleRegion.Center;
 
             if (((oldPosition.Latitude != positionOld.Latitude) || (oldPosition.Longitude != positionOld.Longitude)))
             {

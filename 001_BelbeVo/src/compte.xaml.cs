@@ -441,11 +441,7 @@ namespace BelbeVo
          		await Navigation.PopModalAsync();
          		if (result.Success)
          		{
-         			var image = result.Image;
-
-         			byte[] imageFilter = result.ImageFilter;
-
-         			var page = new FullCameraPagePage(image,result.NameFilter, imageFilter) {MainPage = this.MainPage};
+         			var page = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) {MainPage = this.MainPage};
          			await Navigation.PushAsync(page);
          		}
          	}

@@ -300,11 +300,9 @@ namespace BelbeVo
 				await this.Navigation.PopModalAsync();
 				if (result.Success == true)
 				{
-					var stream = result.Image;
-					byte[] streamFilter = result.ImageFilter;
-					var modalPage = new FullCameraPagePage(stream, result.NameFilter, streamFilter) { MainPage = this.MainPage };
+					var fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
 					//open preview
-					await this.Navigation.PushAsync(modalPage, true);
+					await this.Navigation.PushAsync(fullCameraPage, true);
 
 				}
 			}

@@ -211,9 +211,9 @@ namespace BelbeVo
             {
             // The account page needs MainPage to reach the menu and shared data, so it is passed
             // on before the push.
-            var TapGestureRecognizer_Menu = new compte();
-            TapGestureRecognizer_Menu.MainPage = MainPage;
-            Navigation.PushAsync(TapGestureRecognizer_Menu, true);
+            var comptePage = new compte();
+            comptePage.MainPage = MainPage;
+            Navigation.PushAsync(comptePage, true);
             }
             catch (Exception ex)
             {
@@ -248,12 +248,10 @@ namespace BelbeVo
                 // A cancelled or failed capture only closes the camera.
                 if (result.Success)
                 {
-                    var bufferPhoto = result.Image;
-                    var bitmapFilter = result.ImageFilter;
 
-                    var TapGestureRecognizer_Menu = new FullCameraPagePage(bufferPhoto, result.NameFilter, bitmapFilter);
-                    TapGestureRecognizer_Menu.MainPage = MainPage;
-                    await Navigation.PushAsync(TapGestureRecognizer_Menu, true);
+                    var fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter);
+                    fullCameraPage.MainPage = MainPage;
+                    await Navigation.PushAsync(fullCameraPage, true);
                 }
             }
             catch (Exception ex)
@@ -579,9 +577,9 @@ namespace BelbeVo
         {
             try
             {
-            var TapGestureRecognizer_Menu = new accueil();
-            TapGestureRecognizer_Menu.MainPage = MainPage;
-            Navigation.PushAsync(TapGestureRecognizer_Menu, true);
+            var accueilPage = new accueil();
+            accueilPage.MainPage = MainPage;
+            Navigation.PushAsync(accueilPage, true);
             }
             catch (Exception ex)
             {

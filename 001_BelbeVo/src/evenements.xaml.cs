@@ -191,8 +191,8 @@ namespace BelbeVo
         {
             try
             {
-                var PageActu = new compte() { MainPage = MainPage };
-                Navigation.PushAsync(PageActu);
+                var comptePage = new compte() { MainPage = MainPage };
+                Navigation.PushAsync(comptePage);
             }
             catch (Exception)
             {
@@ -224,11 +224,9 @@ namespace BelbeVo
                 await Navigation.PopModalAsync();
                 if (result.Success)
                 {
-                    byte[] image = result.Image;
-                    byte[] imagefilter = result.ImageFilter;
                     // Receives the raw photo, the filtered photo and the filter name, which are
                     // passed to the full-screen page.
-                    var FullCameraPage = new FullCameraPagePage(image,result.NameFilter, imagefilter) { MainPage = MainPage };
+                    var FullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = MainPage };
                     await Navigation.PushAsync(FullCameraPage, true);
                 }
 

@@ -161,12 +161,8 @@ namespace BelbeVo
 				// A failed or cancelled capture only closes the camera page.
 				if (result.Success == true)
 				{
-					
-					byte[] images = result.Image;
-					byte[] imagesFiltrer = result.ImageFilter;
-					
-						var testp = new FullCameraPagePage(images, result.NameFilter, imagesFiltrer) { MainPage = this.MainPage };
-						await Navigation.PushAsync(testp, true);
+						var fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
+						await Navigation.PushAsync(fullCameraPage, true);
 					
 
 				}

@@ -22,8 +22,7 @@ namespace BelbeVo
                 // non-empty, so an entry with an empty id acts as "no filter" for that field.
                 if (pck_club.SelectedItem != null)
                 {
-                    Centre entity = null;
-                    entity = (Centre)pck_club.SelectedItem;
+                    Centre entity = (Centre)pck_club.SelectedItem;
                     if (!string.IsNullOrEmpty(entity.filiales_id))
                     {
                         // The club label drops the "BELBEVO " prefix, the same way session rows
@@ -43,8 +42,7 @@ namespace BelbeVo
 
                 if (pck_typeCours.SelectedItem != null)
                 {
-                    TypeCours entity = null;
-                    entity = (TypeCours)pck_typeCours.SelectedItem;
+                    TypeCours entity = (TypeCours)pck_typeCours.SelectedItem;
                     if (!string.IsNullOrEmpty(entity.id))
                     {
                         url += "typecours=" + entity.id + "&";
@@ -52,8 +50,7 @@ namespace BelbeVo
                 }
                 if (pck_cours.SelectedItem != null)
                 {
-                    Cours entity = null;
-                    entity = (Cours)pck_cours.SelectedItem;
+                    Cours entity = (Cours)pck_cours.SelectedItem;
                     if (!string.IsNullOrEmpty(entity.cours_id))
                     {
                         url += "cours_id=" + entity.cours_id + "&";
@@ -61,8 +58,7 @@ namespace BelbeVo
                 }
                 if (pck_creneaux.SelectedItem != null)
                 {
-                    Crenaux entity = null;
-                    entity = (Crenaux)pck_creneaux.SelectedItem;
+                    Crenaux entity = (Crenaux)pck_creneaux.SelectedItem;
                     if (!string.IsNullOrEmpty(entity.id))
                     {
                         url += "crenaux=" + entity.id + "&";

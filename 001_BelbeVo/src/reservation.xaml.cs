@@ -338,11 +338,9 @@ namespace BelbeVo
 
                 if (result.Success)
                 {
-                    var pickedImage = result.Image;
-                    var filterImage = result.ImageFilter;
-                    FullCameraPagePage Page2 = new FullCameraPagePage(pickedImage, result.NameFilter, filterImage);
-                    Page2.MainPage = this.MainPage;
-                    await Navigation.PushAsync(Page2, true);
+                    FullCameraPagePage fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter);
+                    fullCameraPage.MainPage = this.MainPage;
+                    await Navigation.PushAsync(fullCameraPage, true);
                 }
             }
             catch (Exception)
