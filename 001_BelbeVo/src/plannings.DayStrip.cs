@@ -78,48 +78,48 @@ namespace BelbeVo
                     return;
 
                 Button button = (Button)sender;
-                int pass = 0;
-                // CommandParameter holds the week currently shown; if it fails to parse, pass
+                int weekNumber = 0;
+                // CommandParameter holds the week currently shown; if it fails to parse, weekNumber
                 // stays 0 and the next week is shown.
-                Int32.TryParse(button.CommandParameter.ToString(), out pass);
+                Int32.TryParse(button.CommandParameter.ToString(), out weekNumber);
                 // Offset 2 wraps back to the current week, otherwise advances by one.
-                if (pass == 2)
+                if (weekNumber == 2)
                 { displayDays(0); }
                 else
-                { displayDays(pass + 1); }
+                { displayDays(weekNumber + 1); }
 
 
 
                 //Colorisation des days en semaine
-                Color c0 = Color.FromHex("#0f69af");
-                Color cW = Color.FromHex("#5594c4");
+                Color colorActif = Color.FromHex("#0f69af");
+                Color colorInactif = Color.FromHex("#5594c4");
 
                 // After a week change D0 is the active day, so it alone gets the darker colour.
-                GRD_D0.BackgroundColor = c0;
+                GRD_D0.BackgroundColor = colorActif;
 
-                GRD_D1.BackgroundColor = cW;
-                GRD_D2.BackgroundColor = cW;
-                GRD_D3.BackgroundColor = cW;
-                GRD_D4.BackgroundColor = cW;
-                GRD_D5.BackgroundColor = cW;
-                GRD_D6.BackgroundColor = cW;
+                GRD_D1.BackgroundColor = colorInactif;
+                GRD_D2.BackgroundColor = colorInactif;
+                GRD_D3.BackgroundColor = colorInactif;
+                GRD_D4.BackgroundColor = colorInactif;
+                GRD_D5.BackgroundColor = colorInactif;
+                GRD_D6.BackgroundColor = colorInactif;
 
 
 
                 // The label names the week the next click will show.
-                if (pass + 1 == 2) { button.Text = "Semaine courante"; }
+                if (weekNumber + 1 == 2) { button.Text = "Semaine courante"; }
                 else { button.Text = "Semaine suivante"; }
 
-                if (pass == 2) { button.CommandParameter = "0"; }
-                else { button.CommandParameter = (pass + 1).ToString(); }
+                if (weekNumber == 2) { button.CommandParameter = "0"; }
+                else { button.CommandParameter = (weekNumber + 1).ToString(); }
 
 
                 double dateAjust = 0;
 
 
                 // Re-reads the offset just stored, so dateActive matches the week now displayed.
-                int.TryParse(button.CommandParameter.ToString(), out pass);
-                dateActive = DateTime.Now.AddDays(0 + dateAjust + (pass * 7));
+                int.TryParse(button.CommandParameter.ToString(), out weekNumber);
+                dateActive = DateTime.Now.AddDays(0 + dateAjust + (weekNumber * 7));
 
 
                 List<Planning2> lp;

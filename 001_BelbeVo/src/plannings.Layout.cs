@@ -342,7 +342,7 @@ namespace BelbeVo
             };
             Grid.SetColumn(this.lbl_Club, 0);
             TapGestureRecognizer tapClub = new TapGestureRecognizer();
-            tapClub.Tapped += this.LbJ_DateClick;
+            tapClub.Tapped += this.lbl_Club_Tapped;
             this.lbl_Club.GestureRecognizers.Add(tapClub);
             this.grd_club.Children.Add(this.lbl_Club);
 
@@ -463,11 +463,7 @@ namespace BelbeVo
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 RowHeight = Device.OnPlatform(75, 40, 75)
             };
-            this.listViewRecherche.ItemTemplate = new DataTemplate(() =>
-            {
-                var layout = this.CreateHoraireCell();
-                return layout;
-            });
+            this.listViewRecherche.ItemTemplate = new DataTemplate(() => this.CreateHoraireCell());
             this.grdListeViewRecherche.Children.Add(this.listViewRecherche);
             grilleRacine.Children.Add(this.grdListeViewRecherche);
 

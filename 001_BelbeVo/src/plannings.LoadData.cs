@@ -19,23 +19,22 @@ namespace BelbeVo
 			try
 			{
                 this.ShowBusy();
-				string s = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sportclub.example/fr/flux/centres/");
-				if (!String.IsNullOrEmpty(s))
+				string jsonCentres = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sportclub.example/fr/flux/centres/");
+				if (!String.IsNullOrEmpty(jsonCentres))
 				{
-					var centres = DataHelper.ConvertJSON(s, typeof(Centre));
+					var centres = DataHelper.ConvertJSON(jsonCentres, typeof(Centre));
 					if (centres != null)
 					{
 
-						List<Centre> centres2 = centres.OfType<Centre>().ToList();
-						ListeCentres = centres2.OrderBy(x => x.filiales_nom).ToList();
+						ListeCentres = centres.OfType<Centre>().OrderBy(x => x.filiales_nom).ToList();
 
-						Centre c1 = new Centre();
-						c1.filiales_nom = "Tous les clubs";
-						c1.filiales_id = "";
+						Centre tous = new Centre();
+						tous.filiales_nom = "Tous les clubs";
+						tous.filiales_id = "";
 
 						// The "all" entry is inserted after sorting so it always stays first; its
 						// empty id is what the favourite lookup and filters compare against.
-						ListeCentres.Insert(0, c1);
+						ListeCentres.Insert(0, tous);
 
 					}
 					else
@@ -47,19 +46,19 @@ namespace BelbeVo
 				{
 					await DisplayAlert("Oups !", "Vous devez être connecté à internet pour télécharger les données, veuillez vérifier la connexion et redémarrer l'application", "J'ai compris");
 				}
-				string s1 = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sportclub.example/fr/flux/listeTypeCours/");
-				if (!String.IsNullOrEmpty(s1))
+				string jsonTypeCours = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sportclub.example/fr/flux/listeTypeCours/");
+				if (!String.IsNullOrEmpty(jsonTypeCours))
 				{
-					var typeCours = DataHelper.ConvertJSON2<TypeCours>(s1);
+					var typeCours = DataHelper.ConvertJSON2<TypeCours>(jsonTypeCours);
 					if (typeCours != null)
 					{
 						ListeTypeCours = typeCours.OrderBy(x => x.libelle).ToList();
 
 
-						TypeCours o1 = new TypeCours();
-						o1.libelle = "Tous les types de cours";
-						o1.id = "";
-						ListeTypeCours.Insert(0, o1);
+						TypeCours tous = new TypeCours();
+						tous.libelle = "Tous les types de cours";
+						tous.id = "";
+						ListeTypeCours.Insert(0, tous);
 					}
 					else
 					{
@@ -70,10 +69,10 @@ namespace BelbeVo
 				{
 					await DisplayAlert("Oups !", "Vous devez être connecté à internet pour télécharger les données, veuillez vérifier la connexion et redémarrer l'application", "J'ai compris");
 				}
-				string s2 = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sportclub.example/fr/flux/cours/");
-				if (!String.IsNullOrEmpty(s2))
+				string jsonCours = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.sportclub.example/fr/flux/cours/");
+				if (!String.IsNullOrEmpty(jsonCours))
 				{
-					var cours = DataHelper.ConvertJSON2<Cours>(s2);
+					var cours = DataHelper.ConvertJSON2<Cours>(jsonCours);
 					if (cours != null)
 					{
 						// Every downloaded class needs a non-null French translation here, or the
@@ -81,12 +80,12 @@ namespace BelbeVo
 						ListeCours = cours.OrderBy(x => x.cours_translation.fr.cours_libelle).ToList();
 
 
-						Cours o1 = new Cours();
-						o1.cours_translation = new Cours.CoursTranslation();
-						o1.cours_translation.fr = new Cours.Fr();
-						o1.cours_translation.fr.cours_libelle = "Tous les cours";
-						o1.cours_id = "";
-						ListeCours.Insert(0, o1);
+						Cours tous = new Cours();
+						tous.cours_translation = new Cours.CoursTranslation();
+						tous.cours_translation.fr = new Cours.Fr();
+						tous.cours_translation.fr.cours_libelle = "Tous les cours";
+						tous.cours_id = "";
+						ListeCours.Insert(0, tous);
 					}
 					else
 					{
@@ -140,13 +139,13 @@ namespace BelbeVo
 			{ }
 		}
 
-        async void BTCpt_Handle_Tapped(object sender, System.EventArgs e)
+        async void BTAppPhoto_Handle_Tapped(object sender, System.EventArgs e)
 		{
 			try
 			{
-				var pg = new CameraPage1 { MainPage = this.MainPage };
-				pg.OnPhotoResult += CameraPage_OnPhotoResult;
-				await Navigation.PushModalAsync(pg);
+				var cameraPage = new CameraPage1 { MainPage = this.MainPage };
+				cameraPage.OnPhotoResult += CameraPage_OnPhotoResult;
+				await Navigation.PushModalAsync(cameraPage);
 			}
 			catch (Exception err)
 			{ }

@@ -86,10 +86,10 @@ namespace BelbeVo
                                 // ListeCentres. A row with no match keeps whatever filiales_name
                                 // it already had, and the name is set to empty only when
                                 // ListeCentres itself is null.
-                                Centre centre2 = ListeCentres.Find(x => x.filiales_id == item.filiales_id);
-                                if (centre2 != null)
+                                Centre centre = ListeCentres.Find(x => x.filiales_id == item.filiales_id);
+                                if (centre != null)
                                 {
-                                    item.filiales_name = centre2.filiales_nom.Replace("BELBEVO ", "");
+                                    item.filiales_name = centre.filiales_nom.Replace("BELBEVO ", "");
                                 }
                             }
                             else
@@ -157,7 +157,7 @@ namespace BelbeVo
             }
         }
 
-        async void LbJ_DateClick(System.Object sender, System.EventArgs e)
+        async void lbl_Club_Tapped(System.Object sender, System.EventArgs e)
         {
             try
             {

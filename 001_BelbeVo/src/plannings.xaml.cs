@@ -144,9 +144,7 @@ namespace BelbeVo
 
                     // FindIndex returns -1 when the centre is missing, which clears the picker
                     // selection. The search then filters on an empty club id.
-                    var index = ListeCentres.FindIndex(x => x.filiales_id == c.filiales_id);
-
-                    this.pck_club.SelectedIndex = index;
+                    this.pck_club.SelectedIndex = ListeCentres.FindIndex(x => x.filiales_id == c.filiales_id);
 
                     this.pck_club.SelectedIndexChanged += this.pck_club_SelectedIndexChanged;
 
@@ -401,10 +399,10 @@ namespace BelbeVo
                 // The server gives the sessions of the chosen club, type, course and slot.
                 await this.LoadListePlanning();
 
-                var x = this.pck_club.SelectedIndex;
-                var y = this.pck_typeCours.SelectedIndex;
-                var z = this.pck_cours.SelectedIndex;
-                var w = this.pck_creneaux.SelectedIndex;
+                var clubIndex = this.pck_club.SelectedIndex;
+                var typeCoursIndex = this.pck_typeCours.SelectedIndex;
+                var coursIndex = this.pck_cours.SelectedIndex;
+                var creneauIndex = this.pck_creneaux.SelectedIndex;
 
                 string club_id = "";
                 string typeCours_id = "";
@@ -412,9 +410,9 @@ namespace BelbeVo
                 string creneau_id = "";
 
 
-                if (x > -1)
+                if (clubIndex > -1)
                 {
-                    var centreSelect = ListeCentres [x];
+                    var centreSelect = ListeCentres [clubIndex];
                     if (centreSelect != null)
                     {
                         club_id = centreSelect.filiales_id;
@@ -429,9 +427,9 @@ namespace BelbeVo
                 {
                     return;
                 }
-                if (y > -1)
+                if (typeCoursIndex > -1)
                 {
-                    var typeCoursSelect = this.ListeTypeCours [y];
+                    var typeCoursSelect = this.ListeTypeCours [typeCoursIndex];
                     if (typeCoursSelect != null && typeCoursSelect.id != "")
                     {
                         typeCours_id = typeCoursSelect.id;
@@ -442,9 +440,9 @@ namespace BelbeVo
                         flPlanning = flPlanning.Where(v => v.cours.agendas_type == typeCours_id).ToList();
                     }
                 }
-                if (z > -1)
+                if (coursIndex > -1)
                 {
-                    var CoursSelect = this.ListeCours [z];
+                    var CoursSelect = this.ListeCours [coursIndex];
                     if (CoursSelect != null && CoursSelect.cours_id != "")
                     {
                         cours_id = CoursSelect.cours_id;
@@ -456,9 +454,9 @@ namespace BelbeVo
 
                 }
 
-                if (w > -1)
+                if (creneauIndex > -1)
                 {
-                    var CreneauSelect = this.ListeCreneaux [w];
+                    var CreneauSelect = this.ListeCreneaux [creneauIndex];
                     if (CreneauSelect != null)
                     {
                         // A session holds no slot: the server has kept only the slot's sessions.
@@ -529,13 +527,11 @@ namespace BelbeVo
                 {
                     if (isRowEven)
                     {
-                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#ffffff");
-                        cellule.View.BackgroundColor = v1ColorFromHex;
+                        cellule.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#ffffff");
                     }
                     else
                     {
-                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#fff6f7");
-                        cellule.View.BackgroundColor = v1ColorFromHex;
+                        cellule.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#fff6f7");
                     }
                 }
                 // The flag flips on every cell, even when View is null, so the stripe sequence
@@ -548,22 +544,19 @@ namespace BelbeVo
                     if (profNom != null && (profNom.Text.Trim() == "Cours Annulé" || profNom.Text.ToLower().Trim() == "cours annulé"))
                     {
 
-                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#e84248");
-                        cellule.View.BackgroundColor = v1ColorFromHex;
+                        cellule.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#e84248");
                     }
 
                     if (profNom != null && (profNom.Text.Trim() == "Evènement" || profNom.Text.ToLower().Trim() == "événement"))
                     {
 
-                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#fac024");
-                        cellule.View.BackgroundColor = v1ColorFromHex;
+                        cellule.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#fac024");
                     }
 
                     if (coursLibelle != null && (coursLibelle.Text.Trim() == "Evènement" || coursLibelle.Text.ToLower().Trim() == "événement"))
                     {
 
-                        var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#fac024");
-                        cellule.View.BackgroundColor = v1ColorFromHex;
+                        cellule.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#fac024");
                     }
 
 
@@ -729,9 +722,9 @@ namespace BelbeVo
         {
             try
             {
-                accueil cp = new accueil { MainPage = this.MainPage };
+                accueil accueilPage = new accueil { MainPage = this.MainPage };
 
-                this.Navigation.PushAsync(cp, true);
+                this.Navigation.PushAsync(accueilPage, true);
             }
             catch (Exception ex)
             {
@@ -825,17 +818,17 @@ namespace BelbeVo
                 // A search resets the week offset to "0" and highlights day 0, so lbl_Day_Tapped
                 // computes dates from the current week again.
                 this.btn_WeekNext.CommandParameter = "0";
-                var ColorActiveDay = Xamarin.Forms.Color.FromHex("#0f69af");
+                var colorActif = Xamarin.Forms.Color.FromHex("#0f69af");
 
-                var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#5594c4");
+                var colorInactif = Xamarin.Forms.Color.FromHex("#5594c4");
 
-                this.GRD_D0.BackgroundColor = ColorActiveDay;
-                this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                this.GRD_D0.BackgroundColor = colorActif;
+                this.GRD_D1.BackgroundColor = colorInactif;
+                this.GRD_D2.BackgroundColor = colorInactif;
+                this.GRD_D3.BackgroundColor = colorInactif;
+                this.GRD_D4.BackgroundColor = colorInactif;
+                this.GRD_D5.BackgroundColor = colorInactif;
+                this.GRD_D6.BackgroundColor = colorInactif;
                 this.displayDays(0);
 
 
@@ -870,106 +863,106 @@ namespace BelbeVo
         {
             try
             {
-                var ColorActiveDay = Xamarin.Forms.Color.FromHex("#0f69af");
+                var colorActif = Xamarin.Forms.Color.FromHex("#0f69af");
 
-                var v1ColorFromHex = Xamarin.Forms.Color.FromHex("#5594c4");
+                var colorInactif = Xamarin.Forms.Color.FromHex("#5594c4");
                 if (sender == GRD_D0)
                 {
-                    this.GRD_D0.BackgroundColor = ColorActiveDay;
-                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D0.BackgroundColor = colorActif;
+                    this.GRD_D1.BackgroundColor = colorInactif;
+                    this.GRD_D2.BackgroundColor = colorInactif;
+                    this.GRD_D3.BackgroundColor = colorInactif;
+                    this.GRD_D4.BackgroundColor = colorInactif;
+                    this.GRD_D5.BackgroundColor = colorInactif;
+                    this.GRD_D6.BackgroundColor = colorInactif;
                 }
                 else if (sender == GRD_D1)
                 {
-                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D1.BackgroundColor = ColorActiveDay;
-                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D0.BackgroundColor = colorInactif;
+                    this.GRD_D1.BackgroundColor = colorActif;
+                    this.GRD_D2.BackgroundColor = colorInactif;
+                    this.GRD_D3.BackgroundColor = colorInactif;
+                    this.GRD_D4.BackgroundColor = colorInactif;
+                    this.GRD_D5.BackgroundColor = colorInactif;
+                    this.GRD_D6.BackgroundColor = colorInactif;
 
                 }
                 else if (sender == GRD_D2)
                 {
-                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D2.BackgroundColor = ColorActiveDay;
-                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D0.BackgroundColor = colorInactif;
+                    this.GRD_D1.BackgroundColor = colorInactif;
+                    this.GRD_D2.BackgroundColor = colorActif;
+                    this.GRD_D3.BackgroundColor = colorInactif;
+                    this.GRD_D4.BackgroundColor = colorInactif;
+                    this.GRD_D5.BackgroundColor = colorInactif;
+                    this.GRD_D6.BackgroundColor = colorInactif;
 
                 }
                 else if (sender == GRD_D3)
                 {
-                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D3.BackgroundColor = ColorActiveDay;
-                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D0.BackgroundColor = colorInactif;
+                    this.GRD_D1.BackgroundColor = colorInactif;
+                    this.GRD_D2.BackgroundColor = colorInactif;
+                    this.GRD_D3.BackgroundColor = colorActif;
+                    this.GRD_D4.BackgroundColor = colorInactif;
+                    this.GRD_D5.BackgroundColor = colorInactif;
+                    this.GRD_D6.BackgroundColor = colorInactif;
                 }
                 else if (sender == GRD_D4)
                 {
-                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D4.BackgroundColor = ColorActiveDay;
-                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D0.BackgroundColor = colorInactif;
+                    this.GRD_D1.BackgroundColor = colorInactif;
+                    this.GRD_D2.BackgroundColor = colorInactif;
+                    this.GRD_D3.BackgroundColor = colorInactif;
+                    this.GRD_D4.BackgroundColor = colorActif;
+                    this.GRD_D5.BackgroundColor = colorInactif;
+                    this.GRD_D6.BackgroundColor = colorInactif;
                 }
                 else if (sender == GRD_D5)
                 {
-                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D5.BackgroundColor = ColorActiveDay;
-                    this.GRD_D6.BackgroundColor = v1ColorFromHex;
+                    this.GRD_D0.BackgroundColor = colorInactif;
+                    this.GRD_D1.BackgroundColor = colorInactif;
+                    this.GRD_D2.BackgroundColor = colorInactif;
+                    this.GRD_D3.BackgroundColor = colorInactif;
+                    this.GRD_D4.BackgroundColor = colorInactif;
+                    this.GRD_D5.BackgroundColor = colorActif;
+                    this.GRD_D6.BackgroundColor = colorInactif;
                 }
                 else if (sender == GRD_D6)
                 {
-                    this.GRD_D0.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D1.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D2.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D3.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D4.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D5.BackgroundColor = v1ColorFromHex;
-                    this.GRD_D6.BackgroundColor = ColorActiveDay;
+                    this.GRD_D0.BackgroundColor = colorInactif;
+                    this.GRD_D1.BackgroundColor = colorInactif;
+                    this.GRD_D2.BackgroundColor = colorInactif;
+                    this.GRD_D3.BackgroundColor = colorInactif;
+                    this.GRD_D4.BackgroundColor = colorInactif;
+                    this.GRD_D5.BackgroundColor = colorInactif;
+                    this.GRD_D6.BackgroundColor = colorActif;
                 }
 
 
 
                 if (sender != null)
                 {
-                    var Value = ((TappedEventArgs)e).Parameter.ToString() ?? "";
+                    var param = ((TappedEventArgs)e).Parameter.ToString() ?? "";
 
-                    if (!string.IsNullOrEmpty(Value))
+                    if (!string.IsNullOrEmpty(param))
                     {
 
 
-                        double o = 0;
+                        double NumberOfDay = 0;
 
-                        double.TryParse(Value, out o);
+                        double.TryParse(param, out NumberOfDay);
 
-                        int w = 0;
+                        int nombreSemaine = 0;
 
-                        int.TryParse(btn_WeekNext.CommandParameter.ToString(), out w);
+                        int.TryParse(btn_WeekNext.CommandParameter.ToString(), out nombreSemaine);
 
 
                         // dateActive is today plus the tapped day offset plus seven days per week
                         // step read from btn_WeekNext.CommandParameter. Example: Parameter "3"
                         // with CommandParameter "1" gives today plus 10 days. A value that fails
                         // to parse counts as 0, so a bad parameter shows today.
-                        dateActive = DateTime.Now.AddDays(o + (w * 7));
+                        dateActive = DateTime.Now.AddDays(NumberOfDay + (nombreSemaine * 7));
 
                         List<Planning2> lsJ;
 
