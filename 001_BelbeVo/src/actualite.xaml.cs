@@ -57,13 +57,11 @@ namespace BelbeVo
                 {
                     if (this.isRowEven)
                     {
-                        Xamarin.Forms.Color color = Xamarin.Forms.Color.FromHex("#ffffff");
-                        vc.View.BackgroundColor = color;
+                        vc.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#ffffff");
                     }
                     else
                     {
-                        Xamarin.Forms.Color color = Xamarin.Forms.Color.FromHex("#f5f5f5");
-                        vc.View.BackgroundColor = color;
+                        vc.View.BackgroundColor = Xamarin.Forms.Color.FromHex("#f5f5f5");
                     }
                 }
                 this.isRowEven = !this.isRowEven;
@@ -97,10 +95,10 @@ namespace BelbeVo
                     {
                         // OfType drops any parsed entries that are not Actualite, so the list can
                         // be shorter than the feed.
-                        var listeLeseve = listeevent.OfType<Actualite>().ToList();
-                        if (listeLeseve != null)
+                        var actualites = listeevent.OfType<Actualite>().ToList();
+                        if (actualites != null)
                         {
-                            dataEvent = listeLeseve;
+                            dataEvent = actualites;
                             Device.BeginInvokeOnMainThread(() =>
                             {
                                 if (dataEvent == null || dataEvent.Count == 0)
@@ -254,12 +252,12 @@ namespace BelbeVo
                     List<object> listeevent = DataHelper.ConvertJSON(strListevent, typeof(Actualite));
                     if (listeevent != null)
                     {
-                        var listeLeseve = listeevent.OfType<Actualite>().ToList();
-                        if (listeLeseve != null)
+                        var actualites = listeevent.OfType<Actualite>().ToList();
+                        if (actualites != null)
                         {
-                            if (listeLeseve != null)
+                            if (actualites != null)
                             {
-                                dataEvent = listeLeseve;
+                                dataEvent = actualites;
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     if (dataEvent == null || dataEvent.Count == 0)
@@ -484,18 +482,17 @@ namespace BelbeVo
                              new RowDefinition{Height=new GridLength(1, GridUnitType.Star) }
                         }
                 };
-                Grid grd_prin = grd_principal;
                 // As for a loaded picture, only the last card gets a bottom margin.
                 if (currentindex == dataEvent.Count - 1)
                 {
-                    grd_prin.Margin = new Thickness(10, 10, 10, 10);
+                    grd_principal.Margin = new Thickness(10, 10, 10, 10);
                 }
                 else
                 {
-                    grd_prin.Margin = new Thickness(10, 10, 10, 0);
+                    grd_principal.Margin = new Thickness(10, 10, 10, 0);
                 }
 
-                grd_prin.VerticalOptions = LayoutOptions.StartAndExpand;
+                grd_principal.VerticalOptions = LayoutOptions.StartAndExpand;
 
                 StackLayout st = new StackLayout()
                 {
@@ -504,7 +501,7 @@ namespace BelbeVo
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
-                grd_prin.Children.Add(st);
+                grd_principal.Children.Add(st);
 
                 Label lbl = new Label()
                 {
@@ -518,7 +515,7 @@ namespace BelbeVo
                     HorizontalTextAlignment = TextAlignment.Center,
                     Margin = 10
                 };
-                grd_prin.Children.Add(lbl);
+                grd_principal.Children.Add(lbl);
                 
                 var MyTapGesture = new TapGestureRecognizer();
                 MyTapGesture.CommandParameter = valeur.id;
@@ -567,24 +564,23 @@ namespace BelbeVo
                              new RowDefinition{Height=new GridLength(e.ImageInformation.OriginalHeight, GridUnitType.Absolute) }
                         }
                 };
-                Grid grd_prin = grd_principal;
                 // Only the last card gets a bottom margin, so the end of the list does not touch
                 // the edge of the scroll view.
                 if (currentindex == dataEvent.Count - 1)
                 {
-                    grd_prin.Margin = new Thickness(10, 10, 10, 10);
+                    grd_principal.Margin = new Thickness(10, 10, 10, 10);
                 }
                 else
                 {
-                    grd_prin.Margin = new Thickness(10, 10, 10, 0);
+                    grd_principal.Margin = new Thickness(10, 10, 10, 0);
                 }
                 
-                grd_prin.VerticalOptions = LayoutOptions.StartAndExpand;
+                grd_principal.VerticalOptions = LayoutOptions.StartAndExpand;
 
                 img.Aspect = Aspect.AspectFill;
                 img.VerticalOptions = LayoutOptions.FillAndExpand;
                 img.HorizontalOptions = LayoutOptions.FillAndExpand;
-                grd_prin.Children.Add(img);
+                grd_principal.Children.Add(img);
 
                 StackLayout st = new StackLayout()
                 {
@@ -593,7 +589,7 @@ namespace BelbeVo
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
-                grd_prin.Children.Add(st);
+                grd_principal.Children.Add(st);
 
                 Label lbl = new Label()
                 {
@@ -607,7 +603,7 @@ namespace BelbeVo
                     HorizontalTextAlignment = TextAlignment.Center,
                     Margin = 10
                 };
-                grd_prin.Children.Add(lbl);
+                grd_principal.Children.Add(lbl);
 
                 var MyTapGesture = new TapGestureRecognizer();
                 MyTapGesture.CommandParameter = valeur.id;

@@ -78,14 +78,12 @@ namespace BelbeVo
 					if (isRowEven)
 					{
 
-						var color = Color.FromHex("#ffffff");
-						viewCell.View.BackgroundColor = color;
+						viewCell.View.BackgroundColor = Color.FromHex("#ffffff");
 
 					}
 					else
 					{
-						var color = Color.FromHex("#f5f5f5");
-						viewCell.View.BackgroundColor = color;
+						viewCell.View.BackgroundColor = Color.FromHex("#f5f5f5");
 					}
 				}
 
@@ -116,26 +114,26 @@ namespace BelbeVo
 				if (!string.IsNullOrEmpty(data))
 				{
 
-					List<object> _d = DataHelper.ConvertJSON(data, typeof(Conseil));
+					List<object> datatmp = DataHelper.ConvertJSON(data, typeof(Conseil));
 
-					if (_d != null)
+					if (datatmp != null)
 					{
-						var x = _d.OfType<Conseil>().ToList();
+						var listeConseils = datatmp.OfType<Conseil>().ToList();
 
-						if (x != null)
+						if (listeConseils != null)
 						{
                         // Each category keeps its own cache; types outside 1 to 3 are downloaded
                         // but neither stored nor displayed.
                         switch(conseilType)
 							   {
 							      case 1:
-									dataEvent1 = x;
+									dataEvent1 = listeConseils;
                                 break;
                                  case 2:
-									dataEvent2 = x;
+									dataEvent2 = listeConseils;
                                     break;
                                  case 3:
-									dataEvent3 = x;
+									dataEvent3 = listeConseils;
                                     break;
 							 }
 							 BindingDisplay(conseilType);
@@ -208,16 +206,16 @@ namespace BelbeVo
 		{
 			try
 			{
-				Color colORANGE = Color.FromHex("#18699a");
-				Color colWHITE = Color.FromHex("#053552");
+				Color colorActif = Color.FromHex("#18699a");
+				Color colorInactif = Color.FromHex("#053552");
 
 				if (sender == BT_Nut)
 				{
-					BT_Ent.BackgroundColor = colWHITE;
+					BT_Ent.BackgroundColor = colorInactif;
 					BT_Ent.Source = "IconeEntrainementBleu.png";
-					BT_Nut.BackgroundColor = colORANGE;
+					BT_Nut.BackgroundColor = colorActif;
 					BT_Nut.Source = "IconeNutritionBlanc.png";
-					BT_Bien.BackgroundColor = colWHITE;
+					BT_Bien.BackgroundColor = colorInactif;
 					BT_Bien.Source = "IconeBienEtreBleu.png";
 
                     //initialisation display value
@@ -229,11 +227,11 @@ namespace BelbeVo
 				}
 				if (sender == BT_Bien)
 				{
-					BT_Ent.BackgroundColor = colWHITE;
+					BT_Ent.BackgroundColor = colorInactif;
 					BT_Ent.Source = "IconeEntrainementBleu.png";
-					BT_Nut.BackgroundColor = colWHITE;
+					BT_Nut.BackgroundColor = colorInactif;
 					BT_Nut.Source = "IconeNutritionBleu.png";
-					BT_Bien.BackgroundColor = colORANGE;
+					BT_Bien.BackgroundColor = colorActif;
 					BT_Bien.Source = "IconeBienEtreBlanc.png";
 
                     //initialisation display value
@@ -244,11 +242,11 @@ namespace BelbeVo
                 }
 				if (sender == BT_Ent)
 				{
-					BT_Ent.BackgroundColor = colORANGE;
+					BT_Ent.BackgroundColor = colorActif;
 					BT_Ent.Source = "IconeEntrainementBlanc.png";
-					BT_Nut.BackgroundColor = colWHITE;
+					BT_Nut.BackgroundColor = colorInactif;
 					BT_Nut.Source = "IconeNutritionBleu.png";
-					BT_Bien.BackgroundColor = colWHITE;
+					BT_Bien.BackgroundColor = colorInactif;
 					BT_Bien.Source = "IconeBienEtreBleu.png";
 
                     //initialisation display value
@@ -435,7 +433,7 @@ namespace BelbeVo
                     return;
                 }
 
-                Conseil e = dataEvent[currentindex];
+                Conseil conseil = dataEvent[currentindex];
 
                 // The field img always holds the image currently loading; the handlers read it
                 // rather than the sender, so a second chain started before this one ends would
@@ -450,7 +448,7 @@ namespace BelbeVo
                 img.RetryDelay = 250;
                 // Width passed to the thumbnail helper is the page width minus 10 on each side,
                 // matching the card margins; a 360-wide page gives 340.
-                img.Source = DataHelper.Thumbnailizer(e.URL_Photo, (int)wi) ?? "";
+                img.Source = DataHelper.Thumbnailizer(conseil.URL_Photo, (int)wi) ?? "";
                 img.Aspect = Aspect.AspectFill;
                 img.VerticalOptions = LayoutOptions.FillAndExpand;
                 img.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -482,7 +480,7 @@ namespace BelbeVo
 
             // currentindex still points at the item whose image failed; it only advances after the
             // card is added below.
-            Conseil ee = dataEvent[currentindex];
+            Conseil conseil = dataEvent[currentindex];
 
             img.Success -= Img_Success;
             img.Error -= Img_Error;
@@ -539,7 +537,7 @@ namespace BelbeVo
                 l.FontSize = 22;
                 l.FontAttributes = FontAttributes.Bold;
 
-                l.Text = ee.actualites_titre_fr ?? "";
+                l.Text = conseil.actualites_titre_fr ?? "";
                 l.VerticalOptions = LayoutOptions.CenterAndExpand;
                 l.HorizontalOptions = LayoutOptions.CenterAndExpand;
                 l.HorizontalTextAlignment = TextAlignment.Center;
@@ -551,7 +549,7 @@ namespace BelbeVo
                 TapGestureRecognizer textTapRecognizer = new TapGestureRecognizer();
                 // The permalink is the tap parameter; TapGestureRecognizer_ItemSelect looks it up
                 // in dataEvent, so items sharing a permalink all open the first match.
-                textTapRecognizer.CommandParameter = ee.actualites_permalinks_fr;
+                textTapRecognizer.CommandParameter = conseil.actualites_permalinks_fr;
                 textTapRecognizer.Tapped += TapGestureRecognizer_ItemSelect;
                 g.GestureRecognizers.Add(textTapRecognizer);
 
@@ -592,7 +590,7 @@ namespace BelbeVo
         {
             double wi = Xamarin.Forms.Application.Current.MainPage.Width - 10 - 10;
 
-            Conseil ee = dataEvent[currentindex];
+            Conseil conseil = dataEvent[currentindex];
 
             
 
@@ -656,7 +654,7 @@ namespace BelbeVo
                 l.FontSize = 22;
                 l.FontAttributes = FontAttributes.Bold;
 
-                l.Text = ee.actualites_titre_fr ?? "";
+                l.Text = conseil.actualites_titre_fr ?? "";
                 l.VerticalOptions = LayoutOptions.CenterAndExpand;
                 l.HorizontalOptions = LayoutOptions.CenterAndExpand;
                 l.HorizontalTextAlignment = TextAlignment.Center;
@@ -666,7 +664,7 @@ namespace BelbeVo
 
                 //tap sur le grid
                 TapGestureRecognizer textTapRecognizer = new TapGestureRecognizer();
-                textTapRecognizer.CommandParameter = ee.actualites_permalinks_fr;
+                textTapRecognizer.CommandParameter = conseil.actualites_permalinks_fr;
                 textTapRecognizer.Tapped += TapGestureRecognizer_ItemSelect;
                 g.GestureRecognizers.Add(textTapRecognizer);
 

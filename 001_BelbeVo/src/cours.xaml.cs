@@ -60,13 +60,11 @@ namespace BelbeVo
             {
                 if (isRowEven)
                 {
-                    var newColor = Color.FromHex("#ffffff");
-                    cell.View.BackgroundColor = newColor;
+                    cell.View.BackgroundColor = Color.FromHex("#ffffff");
                 }
                 else
                 {
-                    var newColor = Color.FromHex("#f5f5f5");
-                    cell.View.BackgroundColor = newColor;
+                    cell.View.BackgroundColor = Color.FromHex("#f5f5f5");
                 }
             }
 
@@ -100,11 +98,11 @@ namespace BelbeVo
 
                 if (!String.IsNullOrEmpty(json))
                 {
-                    var modlstcours = DataHelper.ConvertJSON2<Cours>(json);
+                    var listeCours = DataHelper.ConvertJSON2<Cours>(json);
 
-                    if (modlstcours != null)
+                    if (listeCours != null)
                     {
-                        LstCours = modlstcours;
+                        LstCours = listeCours;
 
                         // The list is rebuilt on the main thread because it adds views to
                         // slt_List.
@@ -144,14 +142,14 @@ namespace BelbeVo
 
 				if (!String.IsNullOrEmpty(json))
 				{
-					var modlstcours = DataHelper.ConvertJSON2<Cours>(json);
+					var listeCours = DataHelper.ConvertJSON2<Cours>(json);
 
-					if (modlstcours != null)
+					if (listeCours != null)
 					{
-						LstCoursAll = modlstcours;
+						LstCoursAll = listeCours;
 						// Reached only after the download completes, so MainPage must be set by
 						// the creator of this page by then.
-						MainPage.DataCours = modlstcours;
+						MainPage.DataCours = listeCours;
 					}
 					else
 					{
@@ -297,24 +295,24 @@ namespace BelbeVo
                     Stk.HorizontalOptions = LayoutOptions.FillAndExpand;
                     GRD_List2.Children.Add(Stk);
 
-                    var TPF_contact_Libelle = new Label();
-                    TPF_contact_Libelle.WidthRequest = (int)Largeur - 40;
-                    TPF_contact_Libelle.Text = item.cours_translation.fr.cours_libelle ?? "";
-                    TPF_contact_Libelle.VerticalOptions = LayoutOptions.CenterAndExpand;
-                    TPF_contact_Libelle.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                    TPF_contact_Libelle.HorizontalTextAlignment = TextAlignment.Center;
-                    TPF_contact_Libelle.TextColor = Color.White;
-                    TPF_contact_Libelle.FontSize = 22;
-                    TPF_contact_Libelle.Margin = 10;
-                    TPF_contact_Libelle.FontAttributes = FontAttributes.Bold;
-                    GRD_List2.Children.Add(TPF_contact_Libelle);
+                    var lbl_Libelle = new Label();
+                    lbl_Libelle.WidthRequest = (int)Largeur - 40;
+                    lbl_Libelle.Text = item.cours_translation.fr.cours_libelle ?? "";
+                    lbl_Libelle.VerticalOptions = LayoutOptions.CenterAndExpand;
+                    lbl_Libelle.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                    lbl_Libelle.HorizontalTextAlignment = TextAlignment.Center;
+                    lbl_Libelle.TextColor = Color.White;
+                    lbl_Libelle.FontSize = 22;
+                    lbl_Libelle.Margin = 10;
+                    lbl_Libelle.FontAttributes = FontAttributes.Bold;
+                    GRD_List2.Children.Add(lbl_Libelle);
 
-                var TapGestureRecognizerEvento = new TapGestureRecognizer();
+                var tapCours = new TapGestureRecognizer();
                 // The class id travels as the tap parameter and is matched against LstCours when
                 // the row is tapped.
-                TapGestureRecognizerEvento.CommandParameter = item.cours_id;
-                TapGestureRecognizerEvento.Tapped += TapGestureRecognizer_ItemSelect;
-                GRD_List2.GestureRecognizers.Add(TapGestureRecognizerEvento);
+                tapCours.CommandParameter = item.cours_id;
+                tapCours.Tapped += TapGestureRecognizer_ItemSelect;
+                GRD_List2.GestureRecognizers.Add(tapCours);
 
                 slt_List.Children.Add(GRD_List2);
 
@@ -456,23 +454,23 @@ namespace BelbeVo
                 Stk.HorizontalOptions = LayoutOptions.FillAndExpand;
                 GRD_List2.Children.Add(Stk);
 
-                var TPF_contact_Libelle = new Label();
-                TPF_contact_Libelle.WidthRequest = ((int)(ImageSizeVisible - 40));
-                TPF_contact_Libelle.Text = item.cours_translation.fr.cours_libelle ?? "";
-                TPF_contact_Libelle.VerticalOptions = LayoutOptions.CenterAndExpand;
-                TPF_contact_Libelle.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                TPF_contact_Libelle.HorizontalTextAlignment = TextAlignment.Center;
-                TPF_contact_Libelle.TextColor = Color.White;
-                TPF_contact_Libelle.FontSize = 22;
-                TPF_contact_Libelle.Margin = 10;
-                TPF_contact_Libelle.FontAttributes = FontAttributes.Bold;
-                GRD_List2.Children.Add(TPF_contact_Libelle);
+                var lbl_Libelle = new Label();
+                lbl_Libelle.WidthRequest = ((int)(ImageSizeVisible - 40));
+                lbl_Libelle.Text = item.cours_translation.fr.cours_libelle ?? "";
+                lbl_Libelle.VerticalOptions = LayoutOptions.CenterAndExpand;
+                lbl_Libelle.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                lbl_Libelle.HorizontalTextAlignment = TextAlignment.Center;
+                lbl_Libelle.TextColor = Color.White;
+                lbl_Libelle.FontSize = 22;
+                lbl_Libelle.Margin = 10;
+                lbl_Libelle.FontAttributes = FontAttributes.Bold;
+                GRD_List2.Children.Add(lbl_Libelle);
 
 
-                var TapGestureRecognizerEvento = new TapGestureRecognizer();
-                TapGestureRecognizerEvento.CommandParameter = item.cours_id;
-                TapGestureRecognizerEvento.Tapped += TapGestureRecognizer_ItemSelect;
-                GRD_List2.GestureRecognizers.Add(TapGestureRecognizerEvento);
+                var tapCours = new TapGestureRecognizer();
+                tapCours.CommandParameter = item.cours_id;
+                tapCours.Tapped += TapGestureRecognizer_ItemSelect;
+                GRD_List2.GestureRecognizers.Add(tapCours);
 
                 slt_List.Children.Remove(img);
                 slt_List.Children.Add(GRD_List2);
@@ -538,23 +536,23 @@ namespace BelbeVo
                 Stk.HorizontalOptions = LayoutOptions.FillAndExpand;
                 GRD_List2.Children.Add(Stk);
 
-                var TPF_contact_Libelle = new Label();
-                TPF_contact_Libelle.WidthRequest = ((int)(ImageSizeVisible - 40));
-                TPF_contact_Libelle.Text = item.cours_translation.fr.cours_libelle ?? "";
-                TPF_contact_Libelle.VerticalOptions = LayoutOptions.CenterAndExpand;
-                TPF_contact_Libelle.HorizontalOptions = LayoutOptions.CenterAndExpand;
-                TPF_contact_Libelle.HorizontalTextAlignment = TextAlignment.Center;
-                TPF_contact_Libelle.TextColor = Color.White;
-                TPF_contact_Libelle.FontSize = 22;
-                TPF_contact_Libelle.Margin = 10;
-                TPF_contact_Libelle.FontAttributes = FontAttributes.Bold;
-                GRD_List2.Children.Add(TPF_contact_Libelle);
+                var lbl_Libelle = new Label();
+                lbl_Libelle.WidthRequest = ((int)(ImageSizeVisible - 40));
+                lbl_Libelle.Text = item.cours_translation.fr.cours_libelle ?? "";
+                lbl_Libelle.VerticalOptions = LayoutOptions.CenterAndExpand;
+                lbl_Libelle.HorizontalOptions = LayoutOptions.CenterAndExpand;
+                lbl_Libelle.HorizontalTextAlignment = TextAlignment.Center;
+                lbl_Libelle.TextColor = Color.White;
+                lbl_Libelle.FontSize = 22;
+                lbl_Libelle.Margin = 10;
+                lbl_Libelle.FontAttributes = FontAttributes.Bold;
+                GRD_List2.Children.Add(lbl_Libelle);
 
 
-                var TapGestureRecognizerEvento = new TapGestureRecognizer();
-                TapGestureRecognizerEvento.CommandParameter = item.cours_id;
-                TapGestureRecognizerEvento.Tapped += TapGestureRecognizer_ItemSelect;
-                GRD_List2.GestureRecognizers.Add(TapGestureRecognizerEvento);
+                var tapCours = new TapGestureRecognizer();
+                tapCours.CommandParameter = item.cours_id;
+                tapCours.Tapped += TapGestureRecognizer_ItemSelect;
+                GRD_List2.GestureRecognizers.Add(tapCours);
 
                 slt_List.Children.Add(GRD_List2);
 

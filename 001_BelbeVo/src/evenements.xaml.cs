@@ -63,15 +63,11 @@ namespace BelbeVo
                 {
                     if (isRowEven)
                     {
-                        var hexcode = "#ffffff";
-                        var uwpcolor = Color.FromHex(hexcode);
-                        cell.View.BackgroundColor = uwpcolor;
+                        cell.View.BackgroundColor = Color.FromHex("#ffffff");
                     }
                     else
                     {
-                        var hexcode = "#f5f5f5";
-                        var uwpcolor = Color.FromHex(hexcode);
-                        cell.View.BackgroundColor = uwpcolor;
+                        cell.View.BackgroundColor = Color.FromHex("#f5f5f5");
                     }
 
 
