@@ -141,8 +141,8 @@ namespace BelbeVo
             {
                 // Child pages receive the same MainPage, so they can open the menu and reach the
                 // shared page instances.
-                compte x = new BelbeVo.compte() { MainPage = this.MainPage };
-                Navigation.PushAsync(x, true);
+                compte comptePage = new BelbeVo.compte() { MainPage = this.MainPage };
+                Navigation.PushAsync(comptePage, true);
             }
             catch (Exception err) { }
         }
@@ -187,17 +187,17 @@ namespace BelbeVo
             {
                 // The tap parameter is the slide's webURL, which is never null because it falls
                 // back to "" when built. An empty link does nothing.
-                var s = ((Xamarin.Forms.TappedEventArgs)e).Parameter.ToString() ?? "";
-                if (!string.IsNullOrEmpty(s))
+                var lien = ((Xamarin.Forms.TappedEventArgs)e).Parameter.ToString() ?? "";
+                if (!string.IsNullOrEmpty(lien))
                 {
                     // A "local:" link names a page class. Its prefix becomes the namespace of
                     // MainPage, so "local:clubs" resolves to the type clubs in that namespace. An
                     // unknown name gives a null type, and no branch below matches it.
-                    if (s.StartsWith("local:"))
+                    if (lien.StartsWith("local:"))
                     {
                         var type = typeof(MainPage).FullName.Replace("MainPage", "");
-                        s = s.Replace("local:", type);
-                        Type pageType = Type.GetType(s);
+                        lien = lien.Replace("local:", type);
+                        Type pageType = Type.GetType(lien);
                         // Most targets reuse page instances held by MainPage. reservation and
                         // alertes are created fresh on each tap.
                         if (pageType == typeof(accueil))
@@ -222,8 +222,8 @@ namespace BelbeVo
                         }
                         if (pageType == typeof(reservation))
                         {
-                            var x = new BelbeVo.reservation() { MainPage = this.MainPage };
-                            Navigation.PushAsync(x, true);
+                            var page = new BelbeVo.reservation() { MainPage = this.MainPage };
+                            Navigation.PushAsync(page, true);
                         }
                         
                         if (pageType == typeof(actualite))
@@ -237,8 +237,8 @@ namespace BelbeVo
                         }
                         if (pageType == typeof(alertes))
                         {
-                            var x = new BelbeVo.alertes() { MainPage = this.MainPage };
-                            Navigation.PushAsync(x, true);
+                            var page = new BelbeVo.alertes() { MainPage = this.MainPage };
+                            Navigation.PushAsync(page, true);
                         }
                     }
                     else
@@ -246,9 +246,9 @@ namespace BelbeVo
 
                         // The page is pushed before its address is set, so SourceURL runs on a
                         // page that is already on the stack.
-                        var w = new WebPage() { MainPage = this.MainPage };
-                        Navigation.PushAsync(w, true);
-                        w.SourceURL(s);
+                        var webPage = new WebPage() { MainPage = this.MainPage };
+                        Navigation.PushAsync(webPage, true);
+                        webPage.SourceURL(lien);
                     }
                 }
             }
@@ -270,18 +270,18 @@ namespace BelbeVo
                 if (!string.IsNullOrEmpty(myconfig))
                 {
 
-                    var lsConfig = DataHelper.DeserializeToConfig(myconfig);
-                    if (lsConfig != null)
+                    var config = DataHelper.DeserializeToConfig(myconfig);
+                    if (config != null)
                     {
                         // The notification prompt is only shown while the counter is below 3. Each
                         // refusal adds one, so the question is asked at most three times from a
                         // count of 0. Accepting sets it to 4, so the prompt never appears again.
-                        if (lsConfig.nbNotif < 3)
+                        if (config.nbNotif < 3)
                         {
                             if (await DisplayAlert("Question?", "voulez-vous configurer vos abonnements aux notifications?", "Oui", "Non"))
                             {
-                                lsConfig.nbNotif = 4;
-                                string _savestr = DataHelper.SerializeConfig(lsConfig);
+                                config.nbNotif = 4;
+                                string _savestr = DataHelper.SerializeConfig(config);
                                 await _DataSave.SaveTextAsync("config.xml", _savestr);
 
                                 var aller = new BelbeVo.alertes() { MainPage = this.MainPage };
@@ -289,12 +289,12 @@ namespace BelbeVo
                             }
                             else
                             {
-                                lsConfig.nbNotif = (lsConfig.nbNotif + 1);
-                                string _savestr = DataHelper.SerializeConfig(lsConfig);
+                                config.nbNotif = (config.nbNotif + 1);
+                                string _savestr = DataHelper.SerializeConfig(config);
                                 await _DataSave.SaveTextAsync("config.xml", _savestr);
                             }
 
-                            lsConfig = null;
+                            config = null;
                         }
                     }
                 }

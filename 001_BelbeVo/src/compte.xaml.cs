@@ -172,8 +172,6 @@ namespace BelbeVo
                         this.GRD_Info.IsVisible = false;
                         this.GRD_ID.IsVisible = false;
                         this.GRD_Deconnect.IsVisible = true;
-                        var col1 = Color.FromHex("#18699a");
-                        var col2 = Color.FromHex("#053552");
                         this.wbw_Cpt.Source = "https://www.belbevo.com/fr/account/appli/index.html?layout=false";
                         return;
                     });
@@ -196,8 +194,6 @@ namespace BelbeVo
                         this.GRD_Info.IsVisible = false;
                         this.GRD_ID.IsVisible = false;
                         this.GRD_Deconnect.IsVisible = true;
-                        var col1 = Color.FromHex("#18699a");
-                        var col2 = Color.FromHex("#053552");
                         this.wbw_Comm.Source = "https://www.belbevo.com/fr/mon-compte/mes-commandes/index.html?layout=false";
                         return;
                     });
@@ -220,8 +216,6 @@ namespace BelbeVo
                         this.GRD_Info.IsVisible = true;
                         this.GRD_ID.IsVisible = false;
                         this.GRD_Deconnect.IsVisible = true;
-                        var col1 = Color.FromHex("#18699a");
-                        var col2 = Color.FromHex("#053552");
                         this.wbw_Info.Source = "https://www.belbevo.com/fr/mon-compte/mise-a-jour/index.html?layout=false";
                         return;
                     });
@@ -245,17 +239,17 @@ namespace BelbeVo
                 ShowBusy();
                 try
                 {
-                    var soup = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.belbevo.com/fr/flux/connect/index.html?email=" + Uri.EscapeDataString(login) + "&password=" + Uri.EscapeDataString(passBase64));
+                    var json = await DataHelper.DownloadPageAsync3(forcedownload, "https://www.belbevo.com/fr/flux/connect/index.html?email=" + Uri.EscapeDataString(login) + "&password=" + Uri.EscapeDataString(passBase64));
                     HideBusy();
-                    if (!String.IsNullOrEmpty(soup))
+                    if (!String.IsNullOrEmpty(json))
                     {
-                        if (soup.Contains("[\"-1\"]"))
+                        if (json.Contains("[\"-1\"]"))
                         {
                             await this.DisplayAlert("Oups !", "Erreur d'identification, veuillez vérifier vos identifiants", "J'ai compris"); return false;
                         }
                         
-                        var use = DataHelper.ConvertJSON4<Utilisateur>(soup);
-                        if (use != null)
+                        var utilisateur = DataHelper.ConvertJSON4<Utilisateur>(json);
+                        if (utilisateur != null)
                         {
                             resultat = true;
                         }
@@ -330,13 +324,11 @@ namespace BelbeVo
                 {
                     if (isRowEven)
                     {
-                        var color = Color.FromHex("#2076a9");
-                        cell.View.BackgroundColor = color;
+                        cell.View.BackgroundColor = Color.FromHex("#2076a9");
                     }
                     else
                     {
-                        var color = Color.FromHex("#116496");
-                        cell.View.BackgroundColor = color;
+                        cell.View.BackgroundColor = Color.FromHex("#116496");
                     }
                 }
 

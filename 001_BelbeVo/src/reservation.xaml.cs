@@ -61,8 +61,8 @@ namespace BelbeVo
                     List<string> notifications = new List<string>();
                     notifications.Add("general");
                     conf.Notifications = notifications.ToArray();
-                    string resultString2 = DataHelper.SerializeConfig(conf);
-                    await saveAndLoad.SaveTextAsync("config.xml", resultString2);
+                    string data = DataHelper.SerializeConfig(conf);
+                    await saveAndLoad.SaveTextAsync("config.xml", data);
                     CrossFirebasePushNotification.Current.Subscribe(conf.Notifications);
                 }
 
@@ -97,8 +97,8 @@ namespace BelbeVo
                     List<string> notifications = new List<string>();
                     notifications.Add("general");
                     conf.Notifications = notifications.ToArray();
-                    string resultString2 = DataHelper.SerializeConfig(conf);
-                    await saveAndLoad.SaveTextAsync("config.xml", resultString2);
+                    string data = DataHelper.SerializeConfig(conf);
+                    await saveAndLoad.SaveTextAsync("config.xml", data);
                     CrossFirebasePushNotification.Current.Subscribe(conf.Notifications);
 
                     DisplayLogin();
@@ -264,8 +264,8 @@ namespace BelbeVo
                                     conf.Mail = ENT_mail.Text.Trim();
                                     conf.Pass = passBase64;
                                     ISaveAndLoad saveAndLoad = DependencyService.Get<ISaveAndLoad>();
-                                    string resultString2 = DataHelper.SerializeConfig(conf);
-                                    await saveAndLoad.SaveTextAsync("config.xml", resultString2);
+                                    string data = DataHelper.SerializeConfig(conf);
+                                    await saveAndLoad.SaveTextAsync("config.xml", data);
                                 }
 
                                 DisplayCompte();
@@ -304,9 +304,9 @@ namespace BelbeVo
         {
             try
             {
-                compte Page1 = new compte();
-                Page1.MainPage = this.MainPage;
-                Navigation.PushAsync(Page1);
+                compte page = new compte();
+                page.MainPage = this.MainPage;
+                Navigation.PushAsync(page);
 
             }
             catch (Exception)
@@ -347,7 +347,7 @@ namespace BelbeVo
             {
             }
         }
-        void TapGestureRecognizer_Tapped_2(System.Object sender, System.EventArgs e)
+        void TapGestureRecognizer_Tapped_Identifiants(System.Object sender, System.EventArgs e)
         {
             try
             {
@@ -368,8 +368,8 @@ namespace BelbeVo
                     conf.Pass = "";
 
                     ISaveAndLoad saveAndLoad = DependencyService.Get<ISaveAndLoad>();
-                    string resultString2 = DataHelper.SerializeConfig(conf);
-                    await saveAndLoad.SaveTextAsync("config.xml", resultString2);
+                    string data = DataHelper.SerializeConfig(conf);
+                    await saveAndLoad.SaveTextAsync("config.xml", data);
                 }
                 DisplayLogin();
             }
@@ -418,9 +418,9 @@ namespace BelbeVo
         {
             try
             {
-                accueil Page1 = new accueil();
-                Page1.MainPage = this.MainPage;
-                Navigation.PushAsync(Page1);
+                accueil page = new accueil();
+                page.MainPage = this.MainPage;
+                Navigation.PushAsync(page);
             }
             catch (Exception)
             {
