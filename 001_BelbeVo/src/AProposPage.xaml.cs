@@ -52,8 +52,8 @@ namespace BelbeVo
 
             };
 
-            label1.Navigated += Label1_Navigated;
-            label1.Source = html1;
+            wbw_APropos.Navigated += wbw_APropos_Navigated;
+            wbw_APropos.Source = html1;
             
         }
 
@@ -61,10 +61,10 @@ namespace BelbeVo
         /// Navigating is hooked only after the first Navigated event, so loading the inline HTML
         /// itself is not intercepted. It is hooked once: this handler then detaches itself.
         /// </summary>
-        private void Label1_Navigated(object sender, WebNavigatedEventArgs e)
+        private void wbw_APropos_Navigated(object sender, WebNavigatedEventArgs e)
         {
-            label1.Navigated -= Label1_Navigated;
-            label1.Navigating += Label1_Navigating;
+            wbw_APropos.Navigated -= wbw_APropos_Navigated;
+            wbw_APropos.Navigating += wbw_APropos_Navigating;
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace BelbeVo
         /// navigation is cancelled. If the URL cannot be parsed or opened, the exception is
         /// swallowed and Cancel stays false, so the WebView navigates itself.
         /// </summary>
-        private void Label1_Navigating(object sender, WebNavigatingEventArgs e)
+        private void wbw_APropos_Navigating(object sender, WebNavigatingEventArgs e)
         {
             try
             {

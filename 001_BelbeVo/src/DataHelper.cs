@@ -536,8 +536,7 @@ namespace BelbeVo
 			// A '?' in the image path becomes '&' so its query parameters join the stream query.
 			// For example, "/img/a.jpg?v=2" with width 300 gives
 			// "...index.html?image=/img/a.jpg&v=2&width=300&compression=80".
-			string val = "https://www.belbevo.example/fr/stream/index.html?image=" + url.Replace("?", "&") + "&width=" + width + "&compression=80";
-			return val;
+			return "https://www.belbevo.example/fr/stream/index.html?image=" + url.Replace("?", "&") + "&width=" + width + "&compression=80";
 		}
 
 		public static string[] GetNotifSubs()

@@ -48,12 +48,12 @@ namespace BelbeVo
 
                 if (!string.IsNullOrEmpty(strJSON))
                 {
-                    var cptList = DataHelper.ConvertJSON(strJSON, typeof(Centre));
+                    var listeCentres = DataHelper.ConvertJSON(strJSON, typeof(Centre));
 
                     //Charger les données téléchargées
-                    if (cptList is not null)
+                    if (listeCentres is not null)
                     {
-                        var data = cptList.OfType<Centre>().ToList();
+                        var data = listeCentres.OfType<Centre>().ToList();
 
                         if (data is not null)
                         {
@@ -61,13 +61,13 @@ namespace BelbeVo
                             dataCentres = data;
 
                             var lstC = dataCentres.OrderBy(x => x.filiales_nom).ToList();
-                            Centre C = new Centre();
-                            C.filiales_nom = "Aucun favori";
-                            C.filiales_id = "";
+                            Centre aucunFavori = new Centre();
+                            aucunFavori.filiales_nom = "Aucun favori";
+                            aucunFavori.filiales_id = "";
                             // The placeholder goes in only after sorting, so it always stays at
                             // index 0; its empty filiales_id is what SelectedIndexChanged saves as
                             // IdClubFav when the member picks no favourite.
-                            lstC.Insert(0, C);
+                            lstC.Insert(0, aucunFavori);
 
                             //Lire la valeur du club favori                            
                             ISaveAndLoad saveload = DependencyService.Get<ISaveAndLoad>();
@@ -127,13 +127,13 @@ namespace BelbeVo
                                     // a "no favourite" choice never matches here; an IdClubFav no
                                     // longer present in the feed leaves the picker with no
                                     // selection.
-                                    var cptSel = dataCentres.Where(x => x.filiales_id == conf.IdClubFav).FirstOrDefault();
+                                    var centreFav = dataCentres.Where(x => x.filiales_id == conf.IdClubFav).FirstOrDefault();
 
-                                    if (cptSel != null)
+                                    if (centreFav != null)
                                     {
                                         // Setting SelectedItem raises SelectedIndexChanged, which
                                         // writes the same IdClubFav back to config.xml.
-                                        MyFavorite.SelectedItem = cptSel;
+                                        MyFavorite.SelectedItem = centreFav;
                                     }
                                 }
                                 else

@@ -234,13 +234,13 @@ namespace BelbeVo
         /// </summary>
         private async void AlertNotif()
         {
-            var tsl = DependencyService.Get<ISaveAndLoad>();
+            var saveAndLoad = DependencyService.Get<ISaveAndLoad>();
             string configRead = "";
             try
             {
                 try
                 {
-                    configRead = await tsl.LoadTextAsync("config.xml") ?? "";
+                    configRead = await saveAndLoad.LoadTextAsync("config.xml") ?? "";
                 }
                 catch
                 {
@@ -251,35 +251,35 @@ namespace BelbeVo
                 }
                 // This read runs even when the first one succeeded, so the file is always loaded
                 // twice on the happy path.
-                configRead = await tsl.LoadTextAsync("config.xml") ?? "";
+                configRead = await saveAndLoad.LoadTextAsync("config.xml") ?? "";
                 if (!string.IsNullOrEmpty(configRead))
                 {
-                    Config cnfrd = DataHelper.DeserializeToConfig(configRead);
-                    if (cnfrd != null)
+                    Config config = DataHelper.DeserializeToConfig(configRead);
+                    if (config != null)
                     {
                         // nbNotif of 0–3 means the question may still be asked; example: after
                         // three "no" answers nbNotif is 3, one more prompt is shown, and a fourth
                         // "no" makes it 4.
-                        if (cnfrd.nbNotif < 4)
+                        if (config.nbNotif < 4)
                         { 
                             bool answer = await DisplayAlert("Question?", "voulez-vous configurer vos abonnements aux notifications?", "Oui", "Non");
                             if (answer)
                             {
-                                cnfrd.nbNotif = 4;
-                                string configString = DataHelper.SerializeConfig(cnfrd);
-                                await tsl.SaveTextAsync("config.xml", configString);
+                                config.nbNotif = 4;
+                                string configString = DataHelper.SerializeConfig(config);
+                                await saveAndLoad.SaveTextAsync("config.xml", configString);
 
                                 var alertes = new alertes { MainPage = this };
                                 Detail = new NavigationPage(alertes);
                             }
                             else
                             {
-                                cnfrd.nbNotif = cnfrd.nbNotif + 1;
-                                string configString = DataHelper.SerializeConfig(cnfrd);
-                                await tsl.SaveTextAsync("config.xml", configString);
+                                config.nbNotif = config.nbNotif + 1;
+                                string configString = DataHelper.SerializeConfig(config);
+                                await saveAndLoad.SaveTextAsync("config.xml", configString);
                             }                           
                         }
-                        cnfrd = null;
+                        config = null;
                     }
                 }
             }
@@ -289,32 +289,32 @@ namespace BelbeVo
                 // sequence once. An exception here is not caught and escapes the async void
                 // method.
                 await App.Sleep(10000);
-                configRead = await tsl.LoadTextAsync("config.xml") ?? "";
+                configRead = await saveAndLoad.LoadTextAsync("config.xml") ?? "";
                 if (!string.IsNullOrEmpty(configRead))
                 {
-                    Config cnfrd = DataHelper.DeserializeToConfig(configRead);
-                    if (cnfrd != null)
+                    Config config = DataHelper.DeserializeToConfig(configRead);
+                    if (config != null)
                     {
-                        if (cnfrd.nbNotif < 4)
+                        if (config.nbNotif < 4)
                         {
                             bool answer = await DisplayAlert("Question?", "voulez-vous configurer vos abonnements aux notifications?", "Oui", "Non");
                             if (answer)
                             {
-                                cnfrd.nbNotif = 4;
-                                string configString = DataHelper.SerializeConfig(cnfrd);
-                                await tsl.SaveTextAsync("config.xml", configString);
+                                config.nbNotif = 4;
+                                string configString = DataHelper.SerializeConfig(config);
+                                await saveAndLoad.SaveTextAsync("config.xml", configString);
 
                                 var alertes = new alertes { MainPage = this };
                                 Detail = new NavigationPage(alertes);
                             }
                             else
                             {
-                                cnfrd.nbNotif = cnfrd.nbNotif + 1;
-                                string configString = DataHelper.SerializeConfig(cnfrd);
-                                await tsl.SaveTextAsync("config.xml", configString);
+                                config.nbNotif = config.nbNotif + 1;
+                                string configString = DataHelper.SerializeConfig(config);
+                                await saveAndLoad.SaveTextAsync("config.xml", configString);
                             }
                         }
-                        cnfrd = null;
+                        config = null;
                     }
                 }
             }

@@ -90,7 +90,6 @@ namespace BelbeVo
                 if (step == 1)
                 {
                     conf = new Config();
-                    conf = new Config();
                     conf.Mail = "";
                     conf.Pass = "";
                     conf.IdClubFav = "";
@@ -237,13 +236,11 @@ namespace BelbeVo
                     // cell that scrolls back into view takes the next colour in the sequence.
                     if (rowIndex % 2 == 0)
                     {
-                        Color cellBackground = Color.FromHex("#2076A9");
-                        cell.View.BackgroundColor = cellBackground;
+                        cell.View.BackgroundColor = Color.FromHex("#2076A9");
                     }
                     else
                     {
-                        Color cellBackground = Color.FromHex("#18699A");
-                        cell.View.BackgroundColor = cellBackground;
+                        cell.View.BackgroundColor = Color.FromHex("#18699A");
                     }
                 }
                 rowIndex = rowIndex + 1;

@@ -215,7 +215,7 @@ namespace BelbeVo
             {
                 CameraPage1 cameraPage = new CameraPage1() { MainPage = MainPage };
                 // The handler is attached before the page is shown so that no result is missed.
-                cameraPage.OnPhotoResult += new CameraPage1.PhotoResultEventHandler(CameraPage_OnPhotoResult);
+                cameraPage.OnPhotoResult += CameraPage_OnPhotoResult;
 
                 await Navigation.PushModalAsync(cameraPage);
             }
@@ -251,24 +251,23 @@ namespace BelbeVo
             {
                 if (sender != null)
                 {
-                    SwitchCell tEntry = (SwitchCell)sender;
-                    if(tEntry != null)
+                    SwitchCell switchCell = (SwitchCell)sender;
+                    if(switchCell != null)
                     {
-                        Centre selectedItem = (sender as SwitchCell).BindingContext as Centre;
+                        Centre selectedItem = switchCell.BindingContext as Centre;
                     
                         if(selectedItem != null)
                         {
                             
-                                List<string> notiftmp = new List<string>();
                                 // This reads conf.Notifications, so it depends on DownloadData
                                 // having set conf first. A toggle that fires before then throws,
                                 // and the catch below swallows it.
-                                notiftmp = conf.Notifications.ToList();
+                                List<string> notiftmp = conf.Notifications.ToList();
                                 // The list's binding sets a saved club's switch on when it is shown:
                                 // nothing changes, so nothing is saved or subscribed again.
-                                if (tEntry.On == notiftmp.Contains(selectedItem.filiales_id)) return;
+                                if (switchCell.On == notiftmp.Contains(selectedItem.filiales_id)) return;
                                 
-                                if(tEntry.On)
+                                if(switchCell.On)
                                 {
                                     // Find returns null when there is no match, so IsNullOrEmpty
                                     // stops the same id from being added twice. Because of that
@@ -277,7 +276,7 @@ namespace BelbeVo
                                     {
                                         notiftmp.Add(selectedItem.filiales_id);
                                     }
-                                }else if(!tEntry.On)
+                                }else if(!switchCell.On)
                                 {
                                     // Remove takes out only the first copy of the id. Only the
                                     // club being switched off is unsubscribed; the other topics

@@ -28,8 +28,8 @@ namespace BelbeVo
                 slt_img.Children.Clear();
                 busyImg.IsVisible = true;
                 busyImg.IsRunning = true;
-                // The page width, not height, is passed to Thumbnailizer as the thumbnail size.
-                var app_Height = Xamarin.Forms.Application.Current.MainPage.Width;
+                // The page width is passed to Thumbnailizer as the thumbnail size.
+                var app_Width = Xamarin.Forms.Application.Current.MainPage.Width;
 
                 img = new CachedImage
                 {
@@ -37,7 +37,7 @@ namespace BelbeVo
                     CacheDuration = TimeSpan.FromDays(30),
                     RetryCount = 0,
                     RetryDelay = 250,
-                    Source = DataHelper.Thumbnailizer(cours.cours_image_menu, (int)app_Height) ?? "",
+                    Source = DataHelper.Thumbnailizer(cours.cours_image_menu, (int)app_Width) ?? "",
                     Aspect = Aspect.AspectFill,
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand
