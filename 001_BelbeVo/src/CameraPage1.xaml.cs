@@ -29,8 +29,8 @@ namespace BelbeVo
         /// </summary>
         public string OverLSelect = "";
 
-        public delegate void FilterTappedventArgs(string result);
-        public event FilterTappedventArgs Tapped;
+        public delegate void FilterTappedEventHandler(string result);
+        public event FilterTappedEventHandler Tapped;
         protected async void TapGestureRecognizer_Tapped_Filter(object sender, EventArgs e)
         {
             try

@@ -121,7 +121,7 @@ namespace BelbeVo
                 ISaveAndLoad saveAndLoad = DependencyService.Get<ISaveAndLoad>();
                 // filepath is empty until a save succeeds, since the share button only appears
                 // after saving.
-                saveAndLoad.ShareImageAsyc(ImageSource.FromStream(() => new System.IO.MemoryStream(ImageMerged.ToArray())),"", filepath);
+                saveAndLoad.ShareImageAsync(ImageSource.FromStream(() => new System.IO.MemoryStream(ImageMerged.ToArray())),"", filepath);
             }
             catch (Exception ex)
             {

@@ -13,7 +13,7 @@ public	interface ISaveAndLoad
 		bool FileExists(string filename);
 		void DeleteFile(string filename);
 		string SaveToPhotosAlbum(byte[] imgToSave, string filename);
-		Task ShareImageAsyc(Xamarin.Forms.ImageSource image, string message, string url = null);
+		Task ShareImageAsync(Xamarin.Forms.ImageSource image, string message, string url = null);
 		Task SaveBytesAsync(string filename, byte[] bytes);
 		Task<byte[]> LoadBytesAsync(string filename);
 		/// <summary>

@@ -1,9 +1,9 @@
 using System;
 namespace BelbeVo
 {
-    public class FilterTappedventArgs : EventArgs
+    public class FilterTappedEventArgs : EventArgs
     {
-        public FilterTappedventArgs(string nameFilter)
+        public FilterTappedEventArgs(string nameFilter)
         {
             this.NameFilterTapped = nameFilter;
         }

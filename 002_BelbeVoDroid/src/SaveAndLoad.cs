@@ -48,7 +48,7 @@ namespace BelbeVo.Droid
             return path;
         }
 
-        public Task ShareImageAsyc(ImageSource image, string message, string url = null)
+        public Task ShareImageAsync(ImageSource image, string message, string url = null)
         {
             Phone.Report("share sheet: " + url + (string.IsNullOrEmpty(message) ? "" : " — " + message), image);
             return Task.CompletedTask;
