@@ -8,18 +8,6 @@ using HtmlAgilityPack;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Application = Xamarin.Forms.Application;
-using Color = Xamarin.Forms.Color;
-using DatePicker = Xamarin.Forms.DatePicker;
-using Entry = Xamarin.Forms.Entry;
-using Frame = Xamarin.Forms.Frame;
-using Grid = Xamarin.Forms.Grid;
-using Image = Xamarin.Forms.Image;
-using Label = Xamarin.Forms.Label;
-using ListView = Xamarin.Forms.ListView;
-using Size = Xamarin.Forms.Size;
-using StackLayout = Xamarin.Forms.StackLayout;
-using Switch = Xamarin.Forms.Switch;
 
 namespace BelbeVo
 {

@@ -610,13 +610,13 @@ namespace BelbeVo
                         // Start and end are parsed with DateTime.Parse, so the result depends on
                         // the device culture. A parse failure aborts the calendar entry without
                         // any message.
-                        var d1 = DateTime.Parse(h.horaires_debut);
-                        var d2 = DateTime.Parse(h.horaires_fin);
+                        var debut = DateTime.Parse(h.horaires_debut);
+                        var fin = DateTime.Parse(h.horaires_fin);
 
                         // The calendar title always uses the French translation of the class
                         // label. If centre is null the concatenation throws, and nothing is added.
                         MainPage.AddCalendar(
-                                    d1, d2,
+                                    debut, fin,
                                    h.cours.cours_translation.fr.cours_libelle,
                                  centre.filiales_nom + " " + centre.filiales_adresse,
                                  h.horaires_prof, false, AppointmentReminder.none, AppointmentStatus.busy);
@@ -654,8 +654,8 @@ namespace BelbeVo
                     {
                         var centre = this.GetCentreSelect(h.filiales_id);
 
-                        var d1 = DateTime.Parse(h.horaires_debut);
-                        var d2 = DateTime.Parse(h.horaires_fin);
+                        var debut = DateTime.Parse(h.horaires_debut);
+                        var fin = DateTime.Parse(h.horaires_fin);
 
                         string isFavorite = "false";
 

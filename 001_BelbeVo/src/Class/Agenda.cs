@@ -104,8 +104,8 @@ namespace BelbeVo.Class
 
 				// Throws on null or on a value outside the enum names or numbers.
 				DayOfWeek day = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), JourAPI);
-				var x = new System.Globalization.CultureInfo("fr-FR");
-				return x.DateTimeFormat.GetDayName(day).ToUpper();					
+				var culture = new System.Globalization.CultureInfo("fr-FR");
+				return culture.DateTimeFormat.GetDayName(day).ToUpper();					
 			}
 		}
 	}

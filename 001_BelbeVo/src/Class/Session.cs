@@ -120,8 +120,8 @@ namespace BelbeVo.Class
             get
             {
                 DateTime day = System.DateTime.Parse(horaires_date);
-                var x = new System.Globalization.CultureInfo("fr-FR");
-                return x.DateTimeFormat.GetDayName(day.DayOfWeek).ToUpper();
+                var culture = new System.Globalization.CultureInfo("fr-FR");
+                return culture.DateTimeFormat.GetDayName(day.DayOfWeek).ToUpper();
             }
         }
     }
