@@ -160,10 +160,8 @@ namespace BelbeVo
 				// A failed or cancelled capture only closes the camera page.
 				if (result.Success == true)
 				{
-						var fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
-						await Navigation.PushAsync(fullCameraPage, true);
-					
-
+					var fullCameraPage = new FullCameraPagePage(result.Image, result.NameFilter, result.ImageFilter) { MainPage = this.MainPage };
+					await Navigation.PushAsync(fullCameraPage, true);
 				}
 			}
 			catch (Exception e)
